@@ -1,0 +1,10 @@
+namespace LannoTix.Interfaces
+{
+  public interface IServiceManager
+  {
+    /// <summary>
+    /// Starts the background service.
+    /// </summary>
+    void StartBackgroundService();
+  }
+}

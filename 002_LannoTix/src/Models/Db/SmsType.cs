@@ -1,0 +1,13 @@
+namespace LannoTix.Models.Db
+{
+    /// <summary>
+    /// Which batch an SMS belongs to.
+    /// </summary>
+    public enum SmsType
+    {
+        Reminder,
+        ByDay,
+        AllPatients,
+        Summary
+    }
+}

@@ -1,0 +1,38 @@
+using Mobile.Core.Helpers;
+using Mobile.Core.Interfaces;
+using LannoTix.Interfaces.WebServices;
+using System.Net;
+
+namespace LannoTix.WebServices
+{
+    /// <summary>
+    /// Keeps the outcome of the last REST call so callers can check IsSuccess and Message after
+    /// awaiting a method.
+    /// </summary>
+    public class WebServiceBase : IWebServiceBase
+    {
+        public const string ApiBase = "/api";
+
+        public IRestService Client { get; }
+
+        protected WebServiceBase(IRestService restService)
+        {
+            Client = restService;
+        }
+
+        public bool IsSuccess { get; private set; }
+        public string Message { get; private set; }
+        public HttpStatusCode Status { get; private set; }
+
+        /// <summary>
+        /// Each public call must run this after its request, otherwise the properties still
+        /// describe the previous call.
+        /// </summary>
+        protected void SetRestServiceResult()
+        {
+            IsSuccess = Client.IsSuccess;
+            Message = Client.Message;
+            Status = Client.Status;
+        }
+    }
+}
