@@ -5,7 +5,6 @@ using LannoTix.Interfaces.WebServices;
 using LannoTix.Models.Api.Push;
 using LannoTix.Models.Local;
 using LannoTix.Repositories;
-using LannoTix.Resources;
 using LannoTix.Services;
 using LannoTix.Views.Xaml;
 using LannoTix.WebServices;
@@ -48,6 +47,15 @@ namespace LannoTix
         public static bool IsDesign { get; private set; } = true;
 
         public static bool IsTesting = false;
+
+        /// <summary>
+        /// Arrows of the date navigation (DateInfoAdd).
+        /// </summary>
+        public static class Icons
+        {
+            public const Mobile.Core.Views.AwesomeV5.AwesomeCharV5 Forward = Mobile.Core.Views.AwesomeV5.AwesomeCharV5.ChevronRight;
+            public const Mobile.Core.Views.AwesomeV5.AwesomeCharV5 Backward = Mobile.Core.Views.AwesomeV5.AwesomeCharV5.ChevronLeft;
+        }
 
         /// <summary>
         /// GlobalSettings must load first because UserSettings is keyed by its LastUsername.
@@ -106,6 +114,8 @@ namespace LannoTix
 
         public static void RegisterWebServices()
         {
+            RestServiceBase.BaseUrl = AppConfig.BaseUrl;
+
             #region Auth
 
             // AuthRestService is mapped here for IRestService and again below for IAuthService.

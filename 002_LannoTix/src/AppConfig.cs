@@ -27,7 +27,7 @@ namespace LannoTix
         /// The trailing slash matters, because relative endpoints resolve against it. Without it,
         /// the last path segment would be replaced.
         /// </summary>
-        public const string BaseUrl = "https://appointments.example/";
+        public static string BaseUrl => System.Environment.GetEnvironmentVariable("LANNOTIX_BASE_URL") ?? "https://appointments.example/";
 
         public string VersionName { get; set; }
         public string DeviceModel { get; set; }

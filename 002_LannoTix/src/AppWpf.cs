@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 namespace LannoTix
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	[XamlFilePath("AppWpf.xaml")]
 	public partial class AppWpf : Application
 	{
 		public AppWpf ()

@@ -1,3 +1,4 @@
+using LannoTix;
 using LannoTix.DataAccessLayer;
 using LannoTix.Helpers;
 using LannoTix.Models.Api;

@@ -25,7 +25,6 @@ using Plugin.Permissions;
 using LannoTix.AndroidSMS.Dependencies;
 using LannoTix.AndroidSMS.Models;
 using LannoTix.AndroidSMS.Services;
-using LannoTix.AndroidSMS.Services.Push;
 using LannoTix.Helpers;
 using LannoTix.Interfaces;
 using LannoTix.Models.Api;
@@ -160,7 +159,7 @@ namespace LannoTix.AndroidSMS.Activities
 			var deviceData = Build.Model + ":" + string.Join('-', distinctManufacturerData);
 			
             var app_config = new AppConfig() {
-                AppType = AppType.ANDROID_SMS,                
+                AppType = AppType.PhysicianAndroidSms,                
                 VersionName = version_name,
                 DeviceModel = deviceData,
                 DeviceUserName = device_name,

@@ -10,7 +10,7 @@ namespace LannoTix.Extensions
 {
 	public static class AppointmentExtensions
 	{
-		internal static void SetOfficeNames(IEnumerable<Appointment> allAppointments)
+		internal static void SetOfficeNames(this IEnumerable<Appointment> allAppointments)
 		{
 			var officeInfo = UserSettings.Current?.OfficePhysicians;
 			if (officeInfo == null) return;
@@ -22,7 +22,7 @@ namespace LannoTix.Extensions
 			}
 		}
 
-		internal static void SetOfficeNames(Appointment appointment)
+		internal static void SetOfficeNames(this Appointment appointment)
 		{
 			var officeInfo = UserSettings.Current?.OfficePhysicians;
 			if (officeInfo == null) return;

@@ -18,19 +18,21 @@ namespace LannoTix.Extensions
 		}
 
 		public static void AddColumns(this Grid grid, int nb,
-			GridUnitType gridUnitType)
+			GridUnitType gridUnitType = GridUnitType.Star)
 		{
 			for (var i = 0; i < nb; i++)
 			{
 				grid.ColumnDefinitions.Add(new ColumnDefinition{Width = new GridLength(1, gridUnitType)});
 			}
 		}
-		public static void AddRow(this Grid grid, double value, GridUnitType unit) {
+		public static void AddRow(this Grid grid, double value, GridUnitType unit = GridUnitType.Absolute) {
 			grid.RowDefinitions.Add(new RowDefinition{Height = new GridLength(value,unit)});
 		}
 
-		public static void AddColumn(this Grid grid, double value, GridUnitType unit) {
-			grid.ColumnDefinitions.Add(new ColumnDefinition{Width = new GridLength(value, unit)});
+		public static void AddColumn(this Grid grid) => grid.AddColumn(1, GridUnitType.Auto);
+
+		public static void AddColumn(this Grid grid, double width, GridUnitType unit = GridUnitType.Absolute) {
+			grid.ColumnDefinitions.Add(new ColumnDefinition{Width = new GridLength(width, unit)});
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace LannoTix.Extensions
         /// </summary>
         public static ImageSource FromFile(string filename)
         {
-            return ImageSource.FromResource(ProjectName + filename, null);
+            return ImageSource.FromResource(ProjectName + filename, typeof(App));
         }
     }
 }

@@ -7,7 +7,6 @@ using Mobile.Forms.Core.Helpers;
 using LannoTix.Models;
 using LannoTix.Models.Db;
 using LannoTix.Repositories;
-using LannoTix.Resources;
 using LannoTix.ViewModels;
 
 namespace LannoTix.Helpers

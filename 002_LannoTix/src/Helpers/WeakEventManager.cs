@@ -52,7 +52,7 @@ namespace LannoTix.Helpers
 			_listeners.Add(new Subscription(new WeakReference(target), methodInfo));
 		}
 
-		public void HandleEvent(object sender, object[] parameters)
+		public void HandleEvent(object sender, params object[] parameters)
 		{
 			var invokeList = new List<Tuple<object, MethodInfo>>();
 			var toRemove = new List<Subscription>();

@@ -1,4 +1,4 @@
-using LannoTix.Models.EventHandlers;
+using static LannoTix.Models.EventHandlers;
 
 namespace LannoTix.Interfaces
 {

@@ -1,19 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LannoTix.BusinessEntities.Entities;
 using LannoTix.DataAccessLayer;
 using LannoTix.Interfaces;
 using LannoTix.Interfaces.ViewModels;
 using LannoTix.Models.Api;
 using LannoTix.Models.Db;
-using LannoTix.Settings;
 using Mobile.Core.Extensions;
 using Newtonsoft.Json;
 using SQLite;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using LannoTix.Annotations;
+using JetBrains.Annotations;
 
 namespace LannoTix.Models
 {

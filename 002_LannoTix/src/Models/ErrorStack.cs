@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using LannoTix.BusinessEntities.Entities;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 

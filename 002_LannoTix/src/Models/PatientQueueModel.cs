@@ -1,4 +1,3 @@
-using LannoTix.BusinessEntities.Entities;
 using LannoTix.Models.Db;
 using System;
 using System.Collections.Generic;

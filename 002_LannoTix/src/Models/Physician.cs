@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LannoTix.BusinessEntities.Entities;
 using LannoTix.Models.Api;
 using LannoTix.Models.Db;
 using LannoTix.Models.Enums;

@@ -11,6 +11,7 @@ using LannoTix.Interfaces.WebServices;
 using LannoTix.Models.Db;
 using LannoTix.Models.Enums;
 using Mobile.Core.Interfaces;
+using Mobile.Core.Models.Enums;
 using Plugin.Connectivity.Abstractions;
 
 namespace LannoTix.Repositories

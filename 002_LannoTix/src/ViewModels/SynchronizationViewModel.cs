@@ -368,7 +368,7 @@ namespace LannoTix.ViewModels
                     {
                         // NotModified is shown as Success on screen, but the result added to
                         // statuses uses IsSuccess alone.
-                        updateAction.Invoke(refreshed.IsSuccess || refreshed.Status == System.Net.HttpStatusCode.NotModified ? RefreshState.Success : RefreshState.Failed);
+                        updateAction.Invoke(refreshed.IsSuccess || refreshed.Status == System.Net.HttpStatusCode.NotModified ? RefreshState.Success : RefreshState.Error);
                         // Incremented only in foreground mode, so the progress counter stays at
                         // zero during a background sync.
                         CompletedTaskCount++;

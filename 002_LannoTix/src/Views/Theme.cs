@@ -2,7 +2,7 @@ using Mobile.Core.Views.Materials;
 using Mobile.Forms.Core.Extensions;
 using Xamarin.Forms;
 
-namespace LannoTix.Views
+namespace LannoTix.Views.UserControls
 {
     /// <summary>
     /// The fields are static readonly, so the colours are fixed once the class is first used.

@@ -1,7 +1,10 @@
 using Mobile.Core.Helpers;
 using Mobile.Core.Interfaces;
 using LannoTix.Interfaces.WebServices;
+using System;
+using System.Globalization;
 using System.Net;
+using System.Threading.Tasks;
 
 namespace LannoTix.WebServices
 {
@@ -33,6 +36,24 @@ namespace LannoTix.WebServices
             IsSuccess = Client.IsSuccess;
             Message = Client.Message;
             Status = Client.Status;
+        }
+
+        /// <summary>
+        /// Awaits a call of the client, then records its outcome.
+        /// </summary>
+        protected async Task<T> Call<T>(Task<T> call)
+        {
+            var ret = await call;
+            SetRestServiceResult();
+            return ret;
+        }
+
+        /// <summary>
+        /// A date for a query string, in round-trip format so the server reads it back exactly.
+        /// </summary>
+        protected static string ToQuery(DateTime date)
+        {
+            return Uri.EscapeDataString(date.ToString("o", CultureInfo.InvariantCulture));
         }
     }
 }

@@ -45,7 +45,7 @@ namespace LannoTix.Models.Api
         /// Flattens this node first at the given level, then its subtree one level deeper, e.g.
         /// level 0 gives children at 1 and grandchildren at 2.
         /// </summary>
-        public List<T> FlatenTree(int level)
+        public List<T> FlatenTree(int level = 0)
         {
             List<T> list = new List<T>();
 

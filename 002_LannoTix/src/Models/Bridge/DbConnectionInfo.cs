@@ -1,4 +1,3 @@
-using LannoTix.Services.Base;
 
 namespace LannoTix.Models.Bridge
 {

@@ -50,7 +50,7 @@ namespace LannoTix.Models.Db
         /// <summary>
         /// PK on server side
         /// </summary>
-        [JsonProperty(PropertyName = "id")]
+        [JsonProperty(PropertyName = "ri")]
         public int Id { get; set; }
 
         /// <summary>

@@ -9,5 +9,6 @@ namespace LannoTix.Models.Enums
         LaunchThe2DaysBeforeAt19,
         Today = 3,
         LaunchTheDayBeforeFrom8,
+        EveningBefore = LaunchTheDayBeforeFrom8,
     }
 }

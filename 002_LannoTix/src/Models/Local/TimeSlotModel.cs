@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LannoTix.Models.Agenda;
-using LannoTix.Models.Extensions;
 using Newtonsoft.Json;
 
 namespace LannoTix.Models.Local

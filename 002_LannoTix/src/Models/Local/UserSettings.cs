@@ -5,7 +5,6 @@ using Mobile.Core.Helpers;
 using Newtonsoft.Json;
 using LannoTix.Models.Api;
 using LannoTix.Models.Api.Agenda;
-using LannoTix.Validations;
 using Xamarin.Forms;
 using LannoTix.Models.Db;
 using LannoTix.Models.Enums;

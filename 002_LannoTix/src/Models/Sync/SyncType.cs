@@ -8,6 +8,8 @@ namespace LannoTix.Models.Sync
         Data,
         Sms,
         BackgroundData,
-        Start
+        Start,
+        AppUsageTraceSync,
+        SmsTracesSync
     }
 }

@@ -11,7 +11,7 @@ namespace LannoTix.Models.Ui
         /// <summary>
         /// IsFromViewModel tells a change made in code apart from one made by a user tap.
         /// </summary>
-        public DateInfo(DateTime dateTime, bool isFromViewModel)
+        public DateInfo(DateTime dateTime, bool isFromViewModel = true)
         {
             DateTime = dateTime;
             IsFromViewModel = isFromViewModel;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using LannoTix.EventHandlers;
+using static LannoTix.Models.EventHandlers;
 using LannoTix.Interfaces;
 using LannoTix.ViewModels;
 using Mobile.Core.Views;

@@ -6,7 +6,6 @@ using LannoTix.Models.Table;
 using LannoTix.Models.Ui;
 using LannoTix.Repositories;
 using LannoTix.Services;
-using LannoTix.Views.Patients;
 using Mobile.Core.Extensions;
 using Mobile.Core.Helpers;
 using Mobile.Core.Interfaces;

@@ -7,7 +7,6 @@ using Plugin.Connectivity.Abstractions;
 using LannoTix.Interfaces;
 using LannoTix.Interfaces.WebServices;
 using System;
-using LannoTix.Localization;
 using LannoTix.Models.Api;
 using LannoTix.Models.Db;
 using LannoTix.Models.Dto;
@@ -18,7 +17,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Mobile.Core.Commands;
-using LannoTix.Components.Toasts;
 using LannoTix.Helpers;
 
 namespace LannoTix.ViewModels.Agenda

@@ -2,7 +2,6 @@ using Mobile.Core.Helpers;
 using Mobile.Core.Models.Api;
 using Mobile.Core.Models.Slots;
 using LannoTix.Interfaces.WebServices;
-using LannoTix.Localization;
 using LannoTix.Models.Dto;
 using LannoTix.Models.Local;
 using System;
@@ -13,7 +12,6 @@ using Plugin.Connectivity.Abstractions;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LannoTix.Components;
 using LannoTix.Interfaces;
 
 namespace LannoTix.ViewModels.Agenda

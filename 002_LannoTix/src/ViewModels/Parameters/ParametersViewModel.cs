@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using LannoTix.DataAccessLayer;
 using LannoTix.Models.Local;
-using LannoTix.Tools;
 using Mobile.Core.Helpers;
 using Mobile.Core.Interfaces;
 using Mobile.Core.ViewModels;

@@ -168,7 +168,6 @@ namespace LannoTix.ViewModels.Patients
                 // The grouped views are derived from Patients, so their change notices are raised
                 // here too.
                 _patients = value;
-                RaisePropertyChanged(nameof(GroupedPatients));
                 RaisePropertyChanged(() => GroupedPatientsForIosAndroid);
                 RaisePropertyChanged(nameof(GroupedPatientsForIosAndroid));
                 RaisePropertyChanged(nameof(Patients));

@@ -15,7 +15,6 @@ using LannoTix.Models.Db;
 using LannoTix.Repositories;
 using LannoTix.Services;
 using LannoTix.ViewModels.Appointments;
-using LannoTix.ViewModels.Home;
 using Xamarin.Forms;
 
 namespace LannoTix.ViewModels.Sms {

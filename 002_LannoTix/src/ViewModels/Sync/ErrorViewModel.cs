@@ -3,12 +3,8 @@ using System.Net.Http;
 using LannoTix.Interfaces;
 using Mobile.Core.Messages;
 using Mobile.Core.ViewModels;
-using LannoTix.Messages;
-using LannoTix.Messages.Sync;
 using LannoTix.Models.Bridge;
-using LannoTix.Models.Web;
 using LannoTix.Interfaces.Sync;
-using LannoTix.Validators;
 
 namespace LannoTix.ViewModels.Sync
 {

@@ -8,14 +8,10 @@ using Mobile.Core.Messages;
 using Mobile.Core.Models;
 using Mobile.Core.ViewModels;
 using LannoTix.Helpers;
-using LannoTix.Messages;
-using LannoTix.Messages.Sync;
 using LannoTix.Models;
 using LannoTix.Models.Bridge;
-using LannoTix.Models.Web;
 using LannoTix.Interfaces.Sync;
 using LannoTix.Models.Local;
-using LannoTix.Validators;
 using Xamarin.Forms;
 
 namespace LannoTix.ViewModels.Sync

@@ -1,6 +1,4 @@
 using LannoTix.Interfaces;
-using LannoTix.Messages;
-using LannoTix.Messages.Sync;
 using Mobile.Core.ViewModels;
 using System;
 using System.Threading.Tasks;

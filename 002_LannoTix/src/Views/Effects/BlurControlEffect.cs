@@ -13,7 +13,7 @@ namespace LannoTix.Views.Effects
 
         //   Constructor
 
-        public BlurControlEffect() : base(name: "MRK.BlurControlEffect")
+        public BlurControlEffect() : base(effectId: "MRK.BlurControlEffect")
         {
         }
     }

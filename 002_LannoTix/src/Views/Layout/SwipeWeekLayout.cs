@@ -84,8 +84,8 @@ namespace LannoTix.Views.Layout
             GestureRecognizers.Add(locatedTappedRecognizer);
 
             var officePhysician = UserSettings.Current.OfficePhysicians?.GetCurrent();
-            // Falls back to HolidayRegion.Fr when no current office physician is set.
-            _region = officePhysician != null ? HolidaysHelper.GetRegions(officePhysician.CountryEnum, officePhysician.Zipcode) : HolidayRegion.Fr;
+            // Falls back to HolidayRegion.France when no current office physician is set.
+            _region = officePhysician != null ? HolidaysHelper.GetRegions(officePhysician.CountryEnum, officePhysician.Zipcode) : HolidayRegion.France;
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace LannoTix.Views.Utils
     /// </summary>
     public class Form : Frame
     {
-        public Form(int nbOfRow)
+        public Form(int rowCount)
         {
             // Both colors are read when a row is added. Changing them later does not recolor
             // existing rows.
@@ -26,7 +26,7 @@ namespace LannoTix.Views.Utils
 
             _grid.AddColumn(0, GridUnitType.Auto);
             _grid.AddColumn(1, GridUnitType.Star);
-            _grid.AddRows(nbOfRow, GridUnitType.Auto);
+            _grid.AddRows(rowCount, GridUnitType.Auto);
 
             BackgroundColor = Color.White;
             Content = _grid;

@@ -20,7 +20,7 @@ namespace LannoTix.Views.Utils
             Style = Device.Styles.TitleStyle;
             TextColor = Theme.TitleColor;
             // Size 24 everywhere except UWP and Windows, which keep the style's size.
-            if (Device.RuntimePlatform != Device.UWP && Device.RuntimePlatform != Device.Windows)
+            if (Device.RuntimePlatform != Device.UWP && Device.RuntimePlatform != "Windows")
             {
                 FontSize = 24;
             }

@@ -17,8 +17,8 @@ namespace LannoTix.Views.Utils
         {
             
             HeightRequest = 24;
-            SetBinding(IsRunningProperty, "WorkInProgress");
-            SetBinding(IsVisibleProperty, "WorkInProgress");
+            this.SetBinding(IsRunningProperty, "WorkInProgress");
+            this.SetBinding(IsVisibleProperty, "WorkInProgress");
         }
     }
 
@@ -49,7 +49,7 @@ namespace LannoTix.Views.Utils
             
             TitleLabel = new TitleLabel { HorizontalTextAlignment = TextAlignment.Center };
             // Fixed 300 width except on UWP and Windows.
-            if (Device.RuntimePlatform != Device.UWP && Device.RuntimePlatform != Device.Windows)
+            if (Device.RuntimePlatform != Device.UWP && Device.RuntimePlatform != "Windows")
             {
                 TitleLabel.WidthRequest = 300;
             }

@@ -2,7 +2,6 @@ using System;
 using System.Linq.Expressions;
 using Mobile.Forms.Core.Converters;
 using LannoTix.Extensions;
-using LannoTix.ViewModels.Patient;
 using Xamarin.Forms;
 
 namespace LannoTix.Views.Utils

@@ -1,5 +1,4 @@
 using Mobile.Forms.Core.Views.Utils;
-using LannoTix.Interfaces.Logs;
 using LannoTix.Interfaces.Views;
 using LannoTix.ViewModels.Sync;
 using LannoTix.Views.PagesBase;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Microsoft.AppCenter.Analytics;
 using LannoTix.Interfaces.Views;
 using LannoTix.Models.Api;
-using LannoTix.Resources.Styles;
 using LannoTix.ViewModels;
 using LannoTix.Views.PagesBase;
 using Mobile.Core.Helpers;

@@ -23,7 +23,7 @@ namespace LannoTix.Views.Xaml
         private bool _hasAppeared;
         private PushNotificationDataModel _pushData;
 
-        public LoginView(PushNotificationDataModel pushData)
+        public LoginView(PushNotificationDataModel pushData = null)
         {
             if (Device.RuntimePlatform == Device.WPF)
             {

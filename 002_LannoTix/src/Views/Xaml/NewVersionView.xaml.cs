@@ -3,7 +3,6 @@ using LannoTix.Interfaces;
 using LannoTix.Models.Api;
 using LannoTix.Models.Api.Push;
 using LannoTix.Services;
-using LannoTix.Services.Log;
 using Mobile.Core.Helpers;
 using Mobile.Core.Interfaces;
 using LannoTix.ViewModels;

@@ -67,7 +67,7 @@ namespace LannoTix.Models.Api.Agenda
                 var phone = model.Phone.ToPhone();
                 // PhoneType carries the same enum value as PhoneNumber.PhoneNumberType, cast to
                 // int.
-                var phoneNumberType = phone.IsMobilePhone() ? PhoneNumberType.Mobile : PhoneNumberType.Personal;
+                var phoneNumberType = phone.IsMobilePhone() ? PhoneNumberType.Mobile : PhoneNumberType.House;
                 this.PhoneNumber = new PhoneNumber { Phone = phone, PhoneNumberType = phoneNumberType };
                 this.PhoneType = (int)phoneNumberType;
             }
@@ -85,7 +85,7 @@ namespace LannoTix.Models.Api.Agenda
             this.CanPatientConfirm = model.CanPatientConfirm;
             this.IsRdvConfirmed = model.IsRdvConfirmed;
             this.RecurrenceCheck = model.AppointmentCheckDtos;
-            this.NewSlotAction = model.IsPrivate ? NewSlotAction.Private : NewSlotAction.Public;
+            this.NewSlotAction = model.IsPrivate ? NewSlotAction.AddPrivate : NewSlotAction.AddPatient;
             this.Subject = model.Subject;
         }
 

@@ -1,4 +1,3 @@
-using LannoTix.Interfaces.Services;
 using System;
 using System.Collections.Generic;
 

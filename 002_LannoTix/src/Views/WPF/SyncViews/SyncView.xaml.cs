@@ -1,5 +1,3 @@
-using LannoTix.ViewModel.Background;
-using LannoTix.ViewModel.Models;
 using LannoTix.Views.UserControls;
 using LannoTix.Views.Utils;
 using Xamarin.Forms;

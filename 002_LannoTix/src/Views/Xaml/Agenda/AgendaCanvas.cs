@@ -84,10 +84,9 @@ namespace LannoTix.Views.Xaml.Agenda
                 
                 // Slots whose appointment already has a client are ignored. The search then moves
                 // on to the next day column.
-                if (slotFound != null && string.IsNullOrEmpty(slotFound.TimeSlot.Appointment.IdClient))
+                if (slotFound != null && slotFound.TimeSlot.Appointment.PatientId == null)
                 {
-                    // The handler receives the unscaled view coordinates.
-                    return await slotFound.BtnCanvas.OnTapped(x, y, isLongTapped);
+                    return slotFound.TimeSlot.Appointment;
                 }
             }
 

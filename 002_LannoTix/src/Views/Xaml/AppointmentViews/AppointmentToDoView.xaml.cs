@@ -1,12 +1,9 @@
 using System;
-using LannoTix.Managers.NavigationManagers;
-using LannoTix.Services.NavigationService;
 using LannoTix.ViewModels;
 using LannoTix.Views.PagesBase;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using AppointmentType = LannoTix.Dtos.Enums.AppointmentType;
 
 namespace LannoTix.Views.Xaml.AppointmentViews
 {

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using LannoTix.Libraries.EventAggregators.Messages;
 using LannoTix.ViewModels;
 using LannoTix.Views.Layout;
 using LannoTix.Views.UserControls;

@@ -35,7 +35,7 @@ namespace LannoTix.Views.Xaml.Notes
             {
                 // This overrides the Grey700 set in XAML, so appointment notes get the theme's
                 // secondary colour.
-                TitleLabel.TextColor = item.IsAppointment ? UserControls.Theme.SecondaryText : MaterialHelper.EnumToColor(Mobile.Core.Views.Materials.MaterialColorEnum.Grey700);
+                TitleLabel.TextColor = item.IsAppointment ? Views.UserControls.Theme.SecondaryText : MaterialHelper.EnumToColor(Mobile.Core.Views.Materials.MaterialColorEnum.Grey700);
                 this.SetText(item);
 
                 // Detach from the previous item first, so a reused card never redraws for a note

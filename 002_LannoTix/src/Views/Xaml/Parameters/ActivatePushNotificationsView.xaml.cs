@@ -1,15 +1,12 @@
 using System;
 using System.Threading.Tasks;
-using LannoTix.Forms.Core;
 using LannoTix.Interfaces;
 using LannoTix.Interfaces.Views;
 using LannoTix.Models.Local;
-using LannoTix.ModelViews;
 using LannoTix.Views.PagesBase;
 using Mobile.Core.Helpers;
 using Mobile.Core.Interfaces;
 using Plugin.Connectivity;
-using Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -5,7 +5,6 @@ using Mobile.Core.Helpers;
 using Mobile.Core.Interfaces;
 using Mobile.Forms.Core.Views.Utils;
 using LannoTix.ViewModels.Patients;
-using LannoTix.ViewModels.Users;
 using LannoTix.Views.Xaml.Documents;
 using LannoTix.Views.Xaml.Notes;
 using LannoTix.Views.Xaml.UserControls;

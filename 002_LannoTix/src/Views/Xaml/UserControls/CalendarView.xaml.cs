@@ -63,7 +63,7 @@ namespace LannoTix.Views.Xaml.UserControls
             // value back to UserSettings.
             SelectedStatisticType = Dictionaries.CalendarStatisticLabels.First(x => x.AppointmentStatus == statType);
             var physician = UserSettings.Current.OfficePhysicians?.GetCurrent();
-            _region = physician?.CountryEnum.GetRegions(physician?.Zipcode) ?? HolidayRegion.Metropolitan;
+            _region = physician != null ? HolidaysHelper.GetRegions(physician.CountryEnum, physician.Zipcode) : HolidayRegion.France;
             _holidays = Enumerable.Empty<int>();
         }
 

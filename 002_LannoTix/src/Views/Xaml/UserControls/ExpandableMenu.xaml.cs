@@ -1,6 +1,5 @@
 using LannoTix.Extensions;
 using Mobile.Forms.Core.Views;
-using LannoTix.Lib;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Linq;

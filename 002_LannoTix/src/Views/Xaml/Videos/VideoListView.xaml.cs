@@ -1,7 +1,6 @@
 using System;
 using Mobile.Forms.Core.Views;
 using LannoTix.Models.Api;
-using LannoTix.ViewModels.Common;
 using LannoTix.ViewModels.Tutorials;
 using LannoTix.Views.UserControls;
 using Plugin.Connectivity;

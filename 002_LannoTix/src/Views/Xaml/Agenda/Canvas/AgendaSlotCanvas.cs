@@ -91,7 +91,7 @@ namespace LannoTix.Views.Xaml.Agenda.Canvas
 				.AppointmentStatusBackgroundColor(appointment.Status, _slotColor, appointment.IsPrivate).ToSKColor();
 			_textColor = Dictionaries.AppointmentStatusTextColor(appointment.Status, _slotColor, appointment.IsPrivate).ToSKColor();
 			_borderColor = (appointment.Status is
-				AppointmentStatus.OpenSlot 
+				AppointmentStatus.Available
 				? MaterialColorEnum.Grey600.EnumToColor() : MaterialColorEnum.Grey400.EnumToColor())
 				.ToSKColor();
 			// The paints are shared, so colours are set here on every draw before anything uses

@@ -86,7 +86,7 @@ namespace LannoTix.Views.Xaml.Agenda.Header
         {
             _model = model;
 
-            this.AvailableCount = model.Appointments.Count(x => x.Status == AppointmentStatus.Avaible && x.IsPrivate == false);
+            this.AvailableCount = model.Appointments.Count(x => x.Status == AppointmentStatus.Available && x.IsPrivate == false);
             // A slot awaiting cancellation is still counted as awaiting confirmation, not as
             // cancelled.
             this.ToBeConfirmedCount = model.Appointments.Count(x => (x.Status == AppointmentStatus.ToBeConfirmed || x.Status == AppointmentStatus.ToBeCancelled) && x.IsPrivate == false);

@@ -8,7 +8,6 @@ using Mobile.Forms.Core.Views.Utils;
 using LannoTix.Models;
 using LannoTix.Models.Local;
 using LannoTix.Services;
-using LannoTix.Views.Xaml.Motives;
 using LannoTix.Views.Xaml.Notes;
 
 namespace LannoTix.Views.Xaml.Agenda.Header

@@ -46,6 +46,17 @@ namespace LannoTix.Views.Xaml.Documents.Presentation
                 c => BackgroundColor = c);
         }
 
+        /// <summary>
+        /// Blends the background towards the colour of the slide being scrolled to; NewValue is
+        /// the scrolled percentage.
+        /// </summary>
+        private void CarouselViewControl_OnScrolled(object sender, CarouselView.FormsPlugin.Abstractions.ScrolledEventArgs e)
+        {
+            var position = CarouselViewControl.Position;
+            var target = e.Direction == ScrollDirection.Right ? position + 1 : position - 1;
+            BackgroundColor = Transform(e.NewValue / 100, GetPositionColor(position), GetPositionColor(target));
+        }
+
         private void SetButtonText(int newPosition)
         {
             OkButton.Text = newPosition ==
