@@ -58,10 +58,11 @@ namespace Android.Content
         /// <summary>A preferences file of the app's storage; the same name gives the same instance.</summary>
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
         {
+            var file = Path.Combine(Phone.Folder("shared_prefs").AbsolutePath, name + ".xml");
             lock (Preferences)
             {
-                if (!Preferences.TryGetValue(name, out var preferences))
-                    Preferences[name] = preferences = new SharedPreferences(Path.Combine(Phone.Folder("shared_prefs").AbsolutePath, name + ".xml"));
+                if (!Preferences.TryGetValue(file, out var preferences))
+                    Preferences[file] = preferences = new SharedPreferences(file);
                 return preferences;
             }
         }

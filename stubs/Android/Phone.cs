@@ -71,9 +71,23 @@ namespace Android.Host
         /// <summary>The notifications shown, by id.</summary>
         public static SortedDictionary<int, Notification> Notifications { get; } = new SortedDictionary<int, Notification>();
 
-        /// <summary>Installs the app: its code, its manifest (package, version) and its private storage.</summary>
+        /// <summary>
+        /// Installs the app anew: its code, its manifest (package, version) and its private storage. What the app had
+        /// running (receivers, alarms, queued work, notifications, channels) is gone; the phone's SIMs, settings,
+        /// permission answers and SMS outbox stay.
+        /// </summary>
         public static void Install(Assembly app, string manifestPath, string dataDir)
         {
+            lock (Receivers)
+                Receivers.Clear();
+            lock (Alarms)
+                Alarms.Clear();
+            lock (Work)
+                Work.Clear();
+            lock (Notifications)
+                Notifications.Clear();
+            lock (Channels)
+                Channels.Clear();
             XNamespace android = "http://schemas.android.com/apk/res/android";
             var manifest = XDocument.Load(manifestPath).Root;
             App = app;
@@ -81,6 +95,7 @@ namespace Android.Host
             VersionName = (string)manifest.Attribute(android + "versionName");
             DataDir = Directory.CreateDirectory(dataDir).FullName;
             Application.Context = new Application();
+            _alarmClock?.Dispose();
             // Alarms fire on the main thread when their time comes, once the app's UI runs.
             _alarmClock = new Timer(_ =>
             {
@@ -119,13 +134,13 @@ namespace Android.Host
         /// </summary>
         public static void SetClock(DateTime time)
         {
-            var offset = TimeSpan.FromMinutes(Math.Round((time - DateTime.UtcNow).TotalMinutes));
+            var offset = TimeSpan.FromMinutes(Math.Ceiling((time - DateTime.UtcNow).TotalMinutes));
             if (offset.Duration() > TimeSpan.FromHours(14))
                 throw new ArgumentOutOfRangeException(nameof(time), "The clock stays within 14 hours of UTC.");
             var forward = (long)(time - DateTime.Now).TotalMilliseconds;
             if (forward > 0)
                 Interlocked.Add(ref _skippedMs, forward);
-            var path = Path.Combine(DataDir, "clock.tzif");
+            var path = Path.Combine(Path.GetTempPath(), $"android-clock-{Environment.ProcessId}.tzif");
             using (var writer = new BinaryWriter(File.Create(path)))
             {
                 // TZif version 1: no transition, one local time type at this offset, named "DEV".
@@ -153,7 +168,7 @@ namespace Android.Host
         {
             lock (Alarms)
                 return Alarms.OrderBy(a => a.At)
-                    .Select(a => $"{a.Operation.Intent} at {DateTime.Now.AddMilliseconds(a.At - ElapsedRealtime):ddd dd/MM HH:mm}").ToList();
+                    .Select(a => $"{a.Operation.Intent} at {DateTime.Now.AddMilliseconds(a.At - ElapsedRealtime):ddd dd/MM HH:mm:ss}").ToList();
         }
 
         private static List<Alarm> DueAlarms(bool take)
@@ -321,6 +336,7 @@ namespace Android.Host
             }
         }
 
+        /// <summary>A permission never answered is denied, or granted with LANNOTIX_PERMISSIONS=granted (as the plugins').</summary>
         public static bool IsGranted(string permission)
         {
             permission = FullName(permission);
@@ -328,7 +344,7 @@ namespace Android.Host
             if (group != null)
                 return CrossPermissions.Current.CheckPermissionStatusAsync(group.Value).Result == PluginStatus.Granted;
             lock (Granted)
-                return Granted.TryGetValue(permission, out var granted) && granted;
+                return Granted.TryGetValue(permission, out var granted) ? granted : Environment.GetEnvironmentVariable("LANNOTIX_PERMISSIONS") == "granted";
         }
 
         /// <summary>The user's answer for a permission: kept, and given to the requests waiting for it.</summary>

@@ -46,6 +46,8 @@ namespace FormsPlatform
             Device.PlatformServices = new Services(runtimePlatform);
             Device.Info = new ScreenInfo(desktop ? new Size(1280, 800) : new Size(411, 731));
             Device.SetIdiom(desktop ? TargetIdiom.Desktop : TargetIdiom.Phone);
+            // The device's locale: the practices the programs serve are French.
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             DependencyService.Register<IDeserializer, PropertiesStore>();
             if (_initialized)
@@ -60,6 +62,12 @@ namespace FormsPlatform
         {
             Application.SetCurrentApplication(application);
             Dialogs.Clear();
+            // A new main page replaces the window's content, modal pages included, as the platforms do.
+            application.PropertyChanged += (s, e) =>
+            {
+                while (e.PropertyName == nameof(Application.MainPage) && application.NavigationProxy.ModalStack.Count > 0)
+                    application.NavigationProxy.PopModalAsync(false);
+            };
             Invoke(() =>
             {
                 application.SendStart();

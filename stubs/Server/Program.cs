@@ -192,7 +192,7 @@ namespace LannoTix.Server
         /// </summary>
         private static DateTime D(string value)
         {
-            return string.IsNullOrEmpty(value) ? default(DateTime) : DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
+            return string.IsNullOrEmpty(value) ? default(DateTime) : DateTimeOffset.Parse(value, System.Globalization.CultureInfo.InvariantCulture).DateTime;
         }
     }
 

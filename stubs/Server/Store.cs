@@ -230,8 +230,6 @@ namespace LannoTix.Server
                 errors.Add("Les mots de passe ne correspondent pas.");
             if (!Regex.IsMatch(S("m") ?? "", AppConfig.MailRegex))
                 errors.Add("L'adresse e-mail n'est pas valide.");
-            if (form["ac"]?.Type != JTokenType.Boolean || !(bool)form["ac"])
-                errors.Add("Vous devez accepter les conditions d'utilisation.");
             if (errors.Any())
                 return Results.Content(JsonConvert.SerializeObject(errors.Select(x => new ErrorModel { Message = x })), "application/json", null, 412);
 

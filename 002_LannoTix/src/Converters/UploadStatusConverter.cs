@@ -14,18 +14,26 @@ namespace LannoTix.Converters
       {
         switch (uploadStatus)
         {
+          case UploadStatus.NotInitialize:
+          case UploadStatus.WaitingForNetwork:
           case UploadStatus.Waiting:
             return "En attente.";
+          case UploadStatus.Uploading:
           case UploadStatus.Sending:
             return "Envoi en cours...";
           case UploadStatus.Processing:
             return "Traitement en cours...";
+          case UploadStatus.Sent:
+          case UploadStatus.Success:
           case UploadStatus.Done:
             return "Envoyé";
           case UploadStatus.CancelRequested:
             return "Annulation en cours...";
+          case UploadStatus.Canceled:
           case UploadStatus.Cancelled:
             return "Annulé";
+          case UploadStatus.ErrorDuringSend:
+          case UploadStatus.Aborted:
           case UploadStatus.Error:
             return "Erreur";
           case UploadStatus.SendLater:

@@ -141,7 +141,15 @@ namespace LannoTix.Repositories
             return await _db.GetAllAsync<PhysicianPatientRelation>();
         }
 
-        public async Task<IWebServiceBase> Refresh()
+        public Task<IWebServiceBase> Refresh()
+        {
+            return Refresh(false);
+        }
+
+        /// <summary>
+        /// Force skips the 10-second pause, for a caller that has just changed the patients on the server.
+        /// </summary>
+        public async Task<IWebServiceBase> Refresh(bool force)
         {
             // we block for every call, so only one call to patient api will be made
             await SemaphorePatient.WaitAsync();
@@ -157,7 +165,7 @@ namespace LannoTix.Repositories
                 
                 // if we call refresh before finished previous call
                 // or each 10 seconds, return existing data
-                if (MobileUnity.Resolve<IDateTimeService>().Now - _lastRefresh < new TimeSpan(0, 0, 10))
+                if (!force && MobileUnity.Resolve<IDateTimeService>().Now - _lastRefresh < new TimeSpan(0, 0, 10))
                 {
                     return MobileUnity.Resolve<IPatientWebService>();
                 }

@@ -197,6 +197,8 @@ namespace LannoTix.ViewModels
             await DbAccessor.Current.DeleteDatabase();
             var userSetting = UserSettings.Current;
             await DbAccessor.Current.InitializeDb(userSetting.Username);
+            // The patients' 10-second pause would leave the new database without them.
+            await MobileUnity.Resolve<PatientRepository>().Refresh(true);
             await RefreshAll();
         }
 

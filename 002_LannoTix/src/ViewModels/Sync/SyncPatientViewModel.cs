@@ -419,7 +419,7 @@ namespace LannoTix.ViewModels.Sync
                 await SendUpdatedPatients();
                 ProgressMessage = "Synchronisation";
 
-                await MobileUnity.Resolve<PatientRepository>().Refresh();
+                await MobileUnity.Resolve<PatientRepository>().Refresh(true);
                 // Max can be null when no record has a modification date.
                 var localDate = _localPatients.Max(x => x.LocalModificationDateTime);
 

@@ -20,7 +20,8 @@ namespace LannoTix.Views.UserControls
             BindableProperty.Create(nameof(Text), typeof(string), typeof(BsCallout));
 
         public static readonly BindableProperty BsContentProperty =
-            BindableProperty.Create(nameof(BsContent), typeof(View), typeof(BsCallout));
+            BindableProperty.Create(nameof(BsContent), typeof(View), typeof(BsCallout),
+                propertyChanged: (b, o, n) => ((BsCallout)b).ContentHolder.Content = (View)n);
 
         public static readonly BindableProperty MessageTypeProperty =
             BindableProperty.Create(nameof(MessageType), typeof(MessageType), typeof(BsCallout), MessageType.None,
@@ -29,6 +30,7 @@ namespace LannoTix.Views.UserControls
         public BsCallout()
         {
             InitializeComponent();
+            TitleLabel.BindingContext = TextLabel.BindingContext = this;
             SetColor();
         }
 

@@ -57,6 +57,7 @@ namespace LannoTix.Views.UserControls
         public CheckBoxLabel()
         {
             InitializeComponent();
+            TextLabel.BindingContext = this;
         }
 
         public bool IsToggled

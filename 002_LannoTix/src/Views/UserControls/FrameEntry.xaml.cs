@@ -7,7 +7,7 @@ namespace LannoTix.Views.UserControls
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FrameEntry : Grid
     {
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(propertyName: nameof(Text), returnType: typeof(string), declaringType: typeof(FrameEntry), defaultValue: default, defaultBindingMode: BindingMode.OneWay);
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(propertyName: nameof(Text), returnType: typeof(string), declaringType: typeof(FrameEntry), defaultValue: default, defaultBindingMode: BindingMode.TwoWay);
         public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(propertyName: nameof(Placeholder), returnType: typeof(string), declaringType: typeof(FrameEntry), defaultValue: default, defaultBindingMode: BindingMode.TwoWay);
         public static readonly BindableProperty KeyboardProperty = BindableProperty.Create(propertyName: nameof(Keyboard), returnType: typeof(Keyboard), declaringType: typeof(FrameEntry), defaultValue: Keyboard.Default, defaultBindingMode: BindingMode.TwoWay);
         public static readonly BindableProperty PlaceholderIconProperty = BindableProperty.Create(propertyName: nameof(PlaceholderIcon), returnType: typeof(AwesomeCharV5), declaringType: typeof(FrameEntry), defaultValue: default(AwesomeCharV5), defaultBindingMode: BindingMode.TwoWay);

@@ -30,6 +30,7 @@ namespace LannoTix.Views.UserControls
         public RadioItemView()
         {
             InitializeComponent();
+            TextLabel.BindingContext = this;
         }
 
         public string Text

@@ -6,7 +6,6 @@ namespace Mobile.Core.Models.Enums
     public enum UploadStatus
     {
         NotInitialize,
-        Pending,
         Waiting,
         WaitingForNetwork,
         Processing,
@@ -21,6 +20,8 @@ namespace Mobile.Core.Models.Enums
         CancelRequested,
         Canceled,
         Cancelled,
-        Aborted
+        Aborted,
+        // Queued to be sent now: what the upload loop sends.
+        Pending = NotInitialize
     }
 }

@@ -45,6 +45,10 @@ namespace LannoTix.Views.Xaml.HomeView
         public HomeItemView()
         {
             InitializeComponent();
+            foreach (var child in Children)
+            {
+                child.BindingContext = this;
+            }
         }
 
         public string Text

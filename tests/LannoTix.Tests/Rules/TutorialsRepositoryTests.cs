@@ -9,7 +9,7 @@ using Mobile.Core.Interfaces;
 using Plugin.Connectivity.Abstractions;
 using Xunit;
 
-namespace LannoTix.Tests.App
+namespace LannoTix.Tests.Rules
 {
     public class TutorialsRepositoryTests
     {

@@ -2,7 +2,7 @@ using System;
 using LannoTix.DataAccessLayer;
 using Xunit;
 
-namespace LannoTix.Tests.App
+namespace LannoTix.Tests.Rules
 {
     public class AccessPointTests
     {

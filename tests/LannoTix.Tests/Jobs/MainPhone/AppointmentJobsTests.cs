@@ -1,0 +1,93 @@
+using System;
+using System.Threading.Tasks;
+using FormsPlatform;
+using LannoTix.Models.Api;
+using LannoTix.Models.Db;
+using LannoTix.Tests.Support;
+using LannoTix.ViewModels;
+using LannoTix.ViewModels.Agenda;
+using Xunit;
+
+namespace LannoTix.Tests.Jobs.MainPhone
+{
+    /// <summary>
+    /// B1 agenda, B2 week template (orphan: through its view model), B5 book an appointment, B6 appointments to confirm,
+    /// B7 latest notifications. The server holds appointments to confirm today and tomorrow at 10:00, booked from elsewhere.
+    /// </summary>
+    public class AppointmentJobsTests
+    {
+        private static async Task<TestServer> WithAppointmentToConfirm()
+        {
+            var server = await TestServer.StartAsync();
+            foreach (var day in new[] { DateTime.Today, DateTime.Today.AddDays(1) })
+                await server.Post("Appointment", new NewRdvModel
+                {
+                    NewSlot = true, Date = day, StartHour = "10:00", Duration = 30, LastName = "Dupont", IsNewPatient = true, IsRdvConfirmed = false
+                });
+            return await MainPhone.SignIn(server);
+        }
+
+        [Fact]
+        public async Task TheAgendaShowsTodaysAppointmentAndCountsItToConfirm()
+        {
+            await using var server = await WithAppointmentToConfirm();
+            Screen.Tap("Agenda");
+            var agenda = Screen.Show();
+            Assert.Contains("Label#SlotsToConfirm: 1", agenda);
+            Assert.Contains("Dupont", agenda);
+        }
+
+        [Fact]
+        public async Task AppointmentsToConfirmListsTheComingOneOnHoldAndOpensIt()
+        {
+            await using var server = await WithAppointmentToConfirm();
+            Screen.Tap("RDV à confirmer");
+            var list = Screen.Show();
+            Assert.Contains("List#List: 1 rows", list);
+            Assert.Contains("Dupont", list);
+            Screen.Tap("[0]");
+            Assert.Contains("AppointmentTabbedView", Screen.Show());
+        }
+
+        [Fact]
+        public async Task TheLatestNotificationsShowTheNewAppointment()
+        {
+            await using var server = await WithAppointmentToConfirm();
+            Screen.Tap("Notifications");
+            Assert.Contains("Vous avez ajouté un rendez-vous (non confirmé) avec Dupont", Screen.Show());
+        }
+
+        [Fact]
+        public async Task ANewConfirmedSlotForAPickedPatientIsBookedOnTheServerAndThePageCloses()
+        {
+            await using var server = await TestServer.StartAsync();
+            await server.Post("Patient", new PatientEditModelApi(new Patient { LastName = "Bernard", FirstName = "Jules" }, new PhysicianPatientRelation()));
+            await MainPhone.SignIn(server);
+            Screen.Tap("Nouveau RDV");
+            Screen.Tap("[0]");
+            Screen.Tap("NewSlotButton");
+            var vm = MainPhone.Vm<NewAppointmentViewModel>();
+            vm.NewRdvModel.Date = DateTime.Today.AddDays(1);
+            vm.NewSlotTime = new TimeSpan(11, 0, 0);
+            Screen.Tap("Valider");
+            Screen.Tap("Rdv confirmé");
+            Screen.Tap("Valider");
+            Assert.StartsWith("== NavigationPageBase > HomeView", Screen.Show());
+            Assert.Contains("Bernard", await server.Held("Appointment"));
+        }
+
+        [Fact]
+        public async Task AssigningTheWeekTemplateAddsItsFreeSlotsOnTheServer()
+        {
+            await using var server = await MainPhone.SignIn();
+            var monday = DateTime.Today.AddDays(7 - ((int)DateTime.Today.DayOfWeek + 6) % 7);
+            var vm = new AssignWeekViewModel();
+            await vm.Initialize(monday, "ph-martin");
+            vm.SelectedWeek = vm.Weeks[0];
+            vm.Start = monday;
+            vm.End = monday.AddDays(6);
+            Assert.True(await vm.Send());
+            Assert.Contains(monday.ToString("yyyy-MM-dd") + "T09:30", await server.Held("Appointment"));
+        }
+    }
+}

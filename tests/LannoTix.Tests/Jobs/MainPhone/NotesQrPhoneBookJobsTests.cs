@@ -1,0 +1,58 @@
+using System.Threading.Tasks;
+using Android.Host;
+using FormsPlatform;
+using LannoTix.Models.Api;
+using LannoTix.Models.Db;
+using LannoTix.Tests.Support;
+using Xunit;
+
+namespace LannoTix.Tests.Jobs.MainPhone
+{
+    /// <summary>B10 notes, B11 QR codes, B12 phone-book sync.</summary>
+    public class NotesQrPhoneBookJobsTests
+    {
+        [Fact]
+        public async Task ANewNoteIsSavedOnTheServerListedInMyNotesThenDeletedAfterTheConfirmation()
+        {
+            await using var server = await MainPhone.SignIn();
+            Screen.Tap("Nouvelle note");
+            Screen.Type("InnerEditor", "Rappeler la mutuelle");
+            Screen.Tap("Ajouter");
+            Assert.Contains("Rappeler la mutuelle", await server.Held("Note"));
+
+            Screen.Tap("Notes");
+            Screen.Tap("Mes notes");
+            Assert.Contains("Rappeler la mutuelle", Screen.Show());
+            Screen.Tap("TrashAlt");
+            Screen.Answer("Oui");
+            Assert.Contains("La note a bien été supprimée", Screen.Show());
+            Assert.Contains("\"id\":true", await server.Held("Note"));
+        }
+
+        [Fact]
+        public async Task TheQrCodesPageShowsTheOfficeBookingLink()
+        {
+            await using var server = await MainPhone.SignIn();
+            Screen.Tap("QR Codes");
+            var page = Screen.Show();
+            Assert.Contains("Cabinet : Cabinet des Tilleuls", page);
+            Assert.Contains("https://booking.example/cab/1", page);
+        }
+
+        [Fact]
+        public async Task ThePatientsGoToThePhoneContactsOnceTheUserAllowsIt()
+        {
+            await using var server = await TestServer.StartAsync();
+            await server.Post("Patient", new PatientEditModelApi(new Patient { LastName = "Dupont", FirstName = "Léa", PhoneNumbers = new() { new PhoneNumber { Phone = "0612345678" } } },
+                new PhysicianPatientRelation()));
+            await MainPhone.SignIn(server, toHome: false);
+            Screen.Tap("ContactMenuItem");
+            Screen.Pick("Aucune", "Manuelle");
+            Screen.Tap("Ajouter/Mettre à jour les contacts");
+            foreach (var permission in Phone.AskedPermissions())
+                Phone.SetPermission(permission, true);
+            HeadlessPlatform.RunUntilIdle();
+            Assert.Contains(Contacts.List(), c => c.StartsWith("Léa Dupont: 06"));
+        }
+    }
+}

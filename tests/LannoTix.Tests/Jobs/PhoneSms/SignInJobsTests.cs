@@ -1,0 +1,167 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Host;
+using FormsPlatform;
+using LannoTix.AndroidSMS.Activities;
+using LannoTix.Models.Local;
+using LannoTix.Models.Sync;
+using LannoTix.Tests.Support;
+using LannoTix.ViewModels.Account;
+using Plugin.Connectivity;
+using Xamarin.Forms;
+using Xunit;
+
+namespace LannoTix.Tests.Jobs.PhoneSms
+{
+    /// <summary>A1–A6 on the SMS phone: sign-in, account, new version, permissions, push opt-in, home.</summary>
+    public class SignInJobsTests
+    {
+        /// <summary>Signs in, validates the first-run settings and leaves the notifications offer.</summary>
+        internal static void ToHome()
+        {
+            SmsPhone.SignIn();
+            Screen.Tap("Valider");
+            Screen.Tap("Retour");
+        }
+
+        [Fact]
+        public async Task ManualSignInOpensTheUsersDatabaseAndTurnsAutoConnectOn()
+        {
+            await using var phone = await SmsPhone.StartAsync();
+            SmsPhone.SignIn();
+
+            Assert.Contains("ParametersView \"Paramètres\"", Screen.Show());
+            Assert.True(GlobalSettings.Current.AutoLogin());
+            Assert.Equal("kine.martin", GlobalSettings.Current.LastUsername);
+            Assert.Contains(GlobalSettings.Current.SyncTraces, t => t.SyncType == SyncType.Start);
+            Assert.True(File.Exists(Path.Combine(Phone.DataDir, "files", "db-v8-kine.martin.dat")));
+        }
+
+        [Fact]
+        public async Task SignInWithoutCredentialsAsksForThem()
+        {
+            await using var phone = await SmsPhone.StartAsync();
+            Screen.Tap("Se connecter");
+
+            Assert.Contains("Saisissez vos identifiants et mot de passe", Screen.Show());
+        }
+
+        [Fact]
+        public async Task SignInOfflineSaysToConnect()
+        {
+            await using var phone = await SmsPhone.StartAsync();
+            CrossConnectivity.Force(false);
+            SmsPhone.SignIn();
+
+            Assert.Contains("Vous êtes actuellement hors ligne. Connectez vous à internet.", Screen.Show());
+        }
+
+        [Fact]
+        public async Task TheNextStartSignsInAutomatically()
+        {
+            await using var phone = await SmsPhone.StartAsync();
+            ToHome();
+            Phone.Launch(typeof(MainActivity));
+            HeadlessPlatform.RunUntilIdle();
+
+            Assert.Contains("HomeView", Screen.Show());
+        }
+
+        [Fact]
+        public async Task AnOfflineStartOpensTheLastUsersDatabaseWithoutChecking()
+        {
+            await using var phone = await SmsPhone.StartAsync();
+            ToHome();
+            CrossConnectivity.Force(false);
+            Phone.Launch(typeof(MainActivity));
+            HeadlessPlatform.RunUntilIdle();
+
+            Assert.Contains("HomeView", Screen.Show());
+        }
+
+        [Fact]
+        public async Task APhysicianAccountCreatedOnThePhoneCanSignIn()
+        {
+            await using var phone = await SmsPhone.StartAsync();
+            Screen.Tap("Créer un compte");
+            Screen.Tap("Praticien");
+            var vm = (CreateAccountViewModel)Application.Current.MainPage.Navigation.ModalStack.Last().BindingContext;
+            vm.LastName = "Petit";
+            vm.FirstName = "Louis";
+            Screen.Tap("Continuer");
+            vm.Email = "louis.petit@example.org";
+            vm.UserName = "louis.petit";
+            vm.Password = "secret1";
+            Screen.Tap("Continuer");
+            vm.Address = "3 rue Haute";
+            vm.Zipstr = "69001";
+            vm.City = "Lyon";
+            Screen.Tap("Continuer");
+            Screen.Tap("Creer mon compte");
+            Assert.Contains("Compte créé", Screen.Show());
+
+            Screen.Tap("Fermer");
+            Screen.Tap("Retour");
+            SmsPhone.SignIn("louis.petit", "secret1");
+            Assert.Contains("ParametersView", Screen.Show());
+        }
+
+        [Fact]
+        public async Task AnOlderVersionShowsTheNewOneAndOpensItsDownloadPage()
+        {
+            await using var phone = await SmsPhone.StartAsync(version: "0.9.0");
+            SmsPhone.SignIn();
+            Assert.Contains("Version : 1.0.0", Screen.Show());
+
+            Screen.Tap("Mettre à jour maintenant");
+            Assert.Contains("RappelsSms#download", phone.Device.ToString());
+        }
+
+        [Fact]
+        public async Task MissingPermissionsKeepTheCheckPageUntilGranted()
+        {
+            await using var phone = await SmsPhone.StartAsync(granted: false);
+            SmsPhone.SignIn();
+            Assert.Contains("Vérification des autorisations", Screen.Show());
+
+            Screen.Tap("Vérifier");
+            Assert.Contains("asks for android.permission.READ_PHONE_STATE", phone.Device.ToString());
+            Phone.SetPermission("READ_PHONE_STATE", true);
+            HeadlessPlatform.Wait(TimeSpan.FromSeconds(1));
+            Screen.Tap("Vérifier");
+            HeadlessPlatform.Wait(TimeSpan.FromSeconds(1));
+            Assert.DoesNotContain("Refusé", Screen.Show());
+
+            Screen.Tap("Continuer");
+            Assert.Contains("ParametersView", Screen.Show());
+        }
+
+        [Fact]
+        public async Task NotificationOptInKeepsTheChosenNotifications()
+        {
+            await using var phone = await SmsPhone.StartAsync();
+            SmsPhone.SignIn();
+            Screen.Tap("Valider");
+            Screen.Tap("Activer");
+            Screen.Tap("Nouveau document");
+            Screen.Tap("Valider");
+
+            Assert.Contains("HomeView", Screen.Show());
+            Assert.True(UserSettings.Current.HasPopNotificationsParameters);
+            Assert.NotEqual(int.MaxValue, UserSettings.Current.PushNotificationType);
+        }
+
+        [Fact]
+        public async Task TheSmsHomeShowsTheSmsTilesOnly()
+        {
+            await using var phone = await SmsPhone.StartAsync();
+            ToHome();
+
+            var screen = Screen.Show();
+            Assert.Contains("Récapitulatif par SMS", screen);
+            Assert.DoesNotContain("Agenda", screen);
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using FormsPlatform;
+using LannoTix.Models.Api;
+using LannoTix.Models.Db;
+using LannoTix.Models.Local;
+using LannoTix.Repositories;
+using LannoTix.Tests.Support;
+using Mobile.Core.Helpers;
+using Xunit;
+
+namespace LannoTix.Tests.Jobs.Shared
+{
+    /// <summary>
+    /// A13, A15, A19 as the desktop program shows them: its home's "Configurer" and "Déconnexion" tiles, signed in as kine.martin.
+    /// </summary>
+    public class DesktopSettingsJobsTests
+    {
+        [Fact]
+        public async Task AgendaSettingsAreSavedAndAStartAfterTheEndIsMendedOnLeaving()
+        {
+            await using var desktop = await DesktopProgram.StartAsync();
+            desktop.SignIn();
+            Screen.Tap("Configurer");
+            Assert.StartsWith("== NavigationPageBase > WpfParametersView \"Paramètres de l'agenda\"", Screen.Show());
+
+            // The hour entries show the saved hours, 7 and 21.
+            Screen.Type("7", "22");
+            Screen.Type("21", "8");
+            Screen.Pick("Normale", "Grande");
+            Screen.Tap("Valider");
+
+            Assert.Contains("WpfHomeView", Screen.Show());
+            Assert.Equal((22, 21, 80), (UserSettings.Current.AgendaStartHour, UserSettings.Current.AgendaEndHour, UserSettings.Current.AgendaLineHeight));
+        }
+
+        [Fact]
+        public async Task ResyncRebuildsTheLocalDataFromTheServer()
+        {
+            await using var desktop = await DesktopProgram.StartAsync();
+            desktop.SignIn();
+            await desktop.Server.Api(HttpMethod.Post, "api/Patient", new PatientEditModelApi(new Patient { LastName = "Morel", FirstName = "Lucie" }, new PhysicianPatientRelation()));
+            Screen.Tap("Configurer");
+
+            Screen.Tap("Resynchroniser les données locales");
+
+            // The popup closes itself once every repository is refreshed.
+            Assert.StartsWith("== NavigationPageBase > WpfParametersView", Screen.Show());
+            Assert.Contains("Morel", (await MobileUnity.Resolve<PatientRepository>().All()).Select(x => x.LastName));
+        }
+
+        [Fact]
+        public async Task LogOutShowsTheSignInFormAlsoAfterARestart()
+        {
+            await using var desktop = await DesktopProgram.StartAsync();
+            desktop.SignIn();
+
+            Screen.Tap("Déconnexion");
+
+            Assert.StartsWith("== LoginView", Screen.Show());
+            Assert.False(GlobalSettings.Current.AutoConnect);
+            new LannoTix.Desktop.MainWindow();
+            HeadlessPlatform.RunUntilIdle();
+            Assert.StartsWith("== LoginView", Screen.Show());
+        }
+    }
+}
