@@ -68,6 +68,8 @@ namespace FormsPlatform
                 while (e.PropertyName == nameof(Application.MainPage) && application.NavigationProxy.ModalStack.Count > 0)
                     application.NavigationProxy.PopModalAsync(false);
             };
+            // Views added later get their native views (and so take part in layout) as they join the window.
+            application.DescendantAdded += (s, e) => Enable(e.Element);
             Invoke(() =>
             {
                 application.SendStart();
@@ -197,7 +199,8 @@ namespace FormsPlatform
             return chain;
         }
 
-        /// <summary>Sends Appearing/Disappearing as the shown pages change, as a renderer does when it shows a page.</summary>
+        /// <summary>Sends Appearing/Disappearing as the shown pages change and lays the window's root out at the screen size,
+        /// as a renderer does when it shows a page (Forms itself lays out again what changes later).</summary>
         static void UpdatePages()
         {
             var chain = Chain();
@@ -209,9 +212,27 @@ namespace FormsPlatform
                 Run(page.SendDisappearing);
             foreach (var page in chain.Where(p => !old.Contains(p)))
             {
-                page.IsPlatformEnabled = true;
+                Enable(page);
                 Run(page.SendAppearing);
             }
+            var screen = new Rectangle(Point.Zero, Device.Info.ScaledScreenSize);
+            if (chain.Count > 0)
+                Run(() =>
+                {
+                    if (chain[0].Bounds == screen)
+                        chain[0].ForceLayout();
+                    else
+                        chain[0].Layout(screen);
+                });
+        }
+
+        /// <summary>Gives an element and the views under it their native views, as a renderer does for what it shows.</summary>
+        static void Enable(Element e)
+        {
+            if (e is VisualElement v)
+                v.IsPlatformEnabled = true;
+            foreach (var child in e.LogicalChildren)
+                Enable(child);
         }
 
         sealed class MainContext : SynchronizationContext

@@ -32,7 +32,7 @@ namespace FormsPlatform
             if (toolbar.Count > 0)
                 sb.AppendLine("Toolbar: " + string.Join("  ", toolbar.Select(t => "[" + Text(t) + "]")));
             var elements = Walk(chain[chain.Count - 1], false).ToList();
-            var names = Names(elements);
+            var names = Names(elements, Walk(chain[chain.Count - 1], true));
             foreach (var line in elements.Select(e => Line(e, names)).Where(l => l != null))
                 sb.AppendLine(line);
             foreach (var dialog in HeadlessPlatform.Dialogs)
@@ -136,7 +136,7 @@ namespace FormsPlatform
         /// <summary>The visible elements in order; list rows come as their cells, with their views when searching.</summary>
         static IEnumerable<Element> Walk(Element e, bool search)
         {
-            if (e is VisualElement v && !v.IsVisible)
+            if (e is VisualElement v && (!v.IsVisible || LeftOut(v)))
                 yield break;
             yield return e;
             IEnumerable<Element> children = e.LogicalChildren;
@@ -148,6 +148,12 @@ namespace FormsPlatform
                 foreach (var d in Walk(child, search))
                     yield return d;
         }
+
+        /// <summary>A view that a layout of the app's own gave no place on the screen while it placed others (a strip shows the
+        /// days that fit); Forms' layouts place every visible child.</summary>
+        static bool LeftOut(VisualElement v) =>
+            v.Width < 0 && v.Parent is Layout l && l.LogicalChildren.OfType<VisualElement>().Any(c => c.Width >= 0)
+            && l.GetType().GetMethod("LayoutChildren", BindingFlags.NonPublic | BindingFlags.Instance).DeclaringType.Assembly != typeof(Layout).Assembly;
 
         static List<(Cell Cell, int Group, int Index, bool Header)> Rows(ListView list)
         {
@@ -168,13 +174,17 @@ namespace FormsPlatform
             return rows;
         }
 
-        /// <summary>x:Names from the XAML name scopes met on the way; the outer scope (the page's) names first.</summary>
-        static Dictionary<object, string> Names(IEnumerable<Element> elements)
+        /// <summary>x:Names from the XAML name scopes met on the way; the outer scope (the page's) names first. Date and time
+        /// pickers with no name go by their place among all those of the page, list rows included: date[0], time[1]…</summary>
+        static Dictionary<object, string> Names(IEnumerable<Element> elements, IEnumerable<Element> all)
         {
             var names = new Dictionary<object, string>();
             foreach (var scope in elements.Select(e => NameScope.GetNameScope(e)).OfType<NameScope>().Distinct())
                 foreach (var pair in (Dictionary<object, string>)ScopeNames.GetValue(scope))
                     names.TryAdd(pair.Key, pair.Value);
+            foreach (var kind in all.Where(e => e is DatePicker || e is TimePicker).GroupBy(e => e is DatePicker ? "date" : "time"))
+                foreach (var (picker, i) in kind.Select((p, i) => (p, i)).Where(p => string.IsNullOrEmpty(p.p.AutomationId)))
+                    names.TryAdd(picker, $"{kind.Key}[{i}]");
             return names;
         }
 
@@ -242,6 +252,7 @@ namespace FormsPlatform
                 Picker p => p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : null,
                 MenuItem m => m.Text,
                 TextCell c => c.Text,
+                Page p => p.Title,
                 _ => null
             };
             text = text == null ? "" : new string(text.Where(c => c < '\uE000' || c > '\uF8FF').ToArray()).Trim();
@@ -252,11 +263,11 @@ namespace FormsPlatform
         /// <summary>An icon as a name: an Icon property (icon-font enum) or the image's file.</summary>
         static string Icon(Element e)
         {
-            var property = e.GetType().GetProperties().FirstOrDefault(p => p.Name == "Icon" && p.GetIndexParameters().Length == 0);
-            var value = property?.GetValue(e);
-            if (value is Enum || value is string)
+            var values = e.GetType().GetProperties().Where(p => p.Name == "Icon" && p.GetIndexParameters().Length == 0).Select(p => p.GetValue(e)).ToList();
+            var value = values.FirstOrDefault(v => v is Enum || v is string);
+            if (value != null)
                 return value.ToString();
-            return Source(value as ImageSource ?? (e as Button)?.ImageSource ?? (e as ImageButton)?.Source ?? (e as MenuItem)?.IconImageSource);
+            return Source(values.OfType<ImageSource>().FirstOrDefault() ?? (e as Button)?.ImageSource ?? (e as ImageButton)?.Source ?? (e as MenuItem)?.IconImageSource);
         }
 
         static string Source(ImageSource source)
@@ -291,15 +302,39 @@ namespace FormsPlatform
             if (chain.Count == 0)
                 throw new InvalidOperationException("No page on the screen");
             var elements = Walk(chain[chain.Count - 1], true).ToList();
-            var names = Names(elements);
+            var names = Names(elements, elements);
             var all = elements.Concat(chain.SelectMany(p => p.ToolbarItems))
                 .Concat(chain.OfType<MultiPage<Page>>().SelectMany(m => m.Children)).Where(fits).ToList();
             if (target == null)
                 return all.FirstOrDefault() ?? throw new ArgumentException("No list on the screen");
-            return all.FirstOrDefault(e => (names.TryGetValue(e, out var n) && n == target) || e.AutomationId == target)
-                ?? all.FirstOrDefault(e => Texts(e).Any(t => Same(t, target)))
-                ?? all.FirstOrDefault(e => Texts(e).Any(t => t?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0))
+            return OnTop(all.Where(e => (names.TryGetValue(e, out var n) && n == target) || e.AutomationId == target))
+                ?? OnTop(all.Where(e => Texts(e).Any(t => Same(t, target))))
+                ?? OnTop(all.Where(e => Texts(e).Any(t => t?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0)))
                 ?? throw new ArgumentException($"No element '{target}' on the screen for that");
+        }
+
+        /// <summary>The first match, unless a later one is drawn over it (an overlay, a popup in the page).</summary>
+        static Element OnTop(IEnumerable<Element> matches) =>
+            matches.Aggregate((Element)null, (top, e) => top == null || Covers(e, top) ? e : top);
+
+        /// <summary>Whether e is drawn over an earlier element: inside it, or in a later branch that overlaps its own.</summary>
+        static bool Covers(Element e, Element under)
+        {
+            var mine = Ancestry(e);
+            var theirs = Ancestry(under);
+            var common = mine.FirstOrDefault(theirs.Contains);
+            if (common == under)
+                return true;
+            return common != null && common != e && mine[mine.IndexOf(common) - 1] is VisualElement a
+                && theirs[theirs.IndexOf(common) - 1] is VisualElement b && a.Bounds.IntersectsWith(b.Bounds);
+        }
+
+        static List<Element> Ancestry(Element e)
+        {
+            var ancestry = new List<Element>();
+            for (; e != null; e = e.Parent)
+                ancestry.Add(e);
+            return ancestry;
         }
 
         static bool CanTap(Element e)

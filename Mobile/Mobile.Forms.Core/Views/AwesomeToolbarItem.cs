@@ -10,7 +10,10 @@ namespace Mobile.Forms.Core.Views
     {
         public AwesomeToolbarItem(AwesomeCharV5 icon)
         {
+            Icon = icon;
             IconImageSource = new FontImageSource { Glyph = Awesome.Glyph(icon), FontFamily = Awesome.Family(AwesomeStyle.Regular) };
         }
+
+        public new AwesomeCharV5 Icon { get; }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Data.Odbc;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using FormsPlatform;
@@ -14,7 +15,7 @@ namespace LannoTix.Tests.Support
     /// <summary>
     /// The desktop program started as its window starts it (as stubs/WpfHost does), against the server stand-in and,
     /// when asked, beside the practice database stand-in (stubs/PracticeDb/vega.sql) that LANNOTIX_VEGA_DB announces;
-    /// signed in as kine.martin. The settings statics the previous program left are cleared first and last.
+    /// SignIn signs in as kine.martin. The settings statics and app folder the previous program left are cleared first and last.
     /// </summary>
     public sealed class DesktopProgram : IAsyncDisposable
     {
@@ -64,6 +65,7 @@ namespace LannoTix.Tests.Support
             SQLite.SQLiteAsyncConnection.ResetPool();
             typeof(GlobalSettings).GetProperty(nameof(GlobalSettings.Current)).SetValue(null, null);
             typeof(UserSettings).GetProperty(nameof(UserSettings.Current)).SetValue(null, null);
+            typeof(App).Assembly.GetType("LannoTix.Services.NavigationService").GetField("_currentMainPage", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         public async ValueTask DisposeAsync()

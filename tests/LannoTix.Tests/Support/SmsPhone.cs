@@ -1,15 +1,12 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Reflection;
-using System.Text;
 using System.Threading.Tasks;
 using Android.Host;
 using FormsPlatform;
 using LannoTix.AndroidSMS.Activities;
 using LannoTix.Models.Local;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity;
 using Plugin.Permissions;
@@ -56,25 +53,15 @@ namespace LannoTix.Tests.Support
             Screen.Tap("Se connecter");
         }
 
-        /// <summary>Books a new patient with that mobile into a new confirmed slot of kine.martin, as the agenda does.</summary>
-        public async Task Book(string lastName, string mobile, DateTime start)
+        /// <summary>
+        /// Books a new patient with that mobile into a new confirmed slot of kine.martin, as the agenda does (NewSlotModel's keys:
+        /// date, hour, duration, names, a Mobile number, new patient, confirmed, AddPatient).
+        /// </summary>
+        public Task Book(string lastName, string mobile, DateTime start) => Server.Api(HttpMethod.Post, "api/NewSlot", new JObject
         {
-            using var http = new HttpClient { BaseAddress = new Uri(Server.Url) };
-            var token = JObject.Parse(await Send(http, "token", new { Login = "kine.martin", Password = "motdepasse" }))["access_token"];
-            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)token);
-            await Send(http, "api/NewSlot", new JObject
-            {
-                ["a"] = start.Date, ["b"] = start.ToString("HH:mm"), ["c"] = 30, ["i"] = lastName, ["j"] = "Anne",
-                ["l"] = new JObject { ["p"] = mobile, ["t"] = 4 }, ["m"] = 4, ["n"] = true, ["w"] = true, ["x"] = 1
-            });
-        }
-
-        private static async Task<string> Send(HttpClient http, string path, object body)
-        {
-            var response = await http.PostAsync(path, new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json"));
-            var text = await response.Content.ReadAsStringAsync();
-            return response.IsSuccessStatusCode ? text : throw new InvalidOperationException(text);
-        }
+            ["a"] = start.Date, ["b"] = start.ToString("HH:mm"), ["c"] = 30, ["i"] = lastName, ["j"] = "Anne",
+            ["l"] = new JObject { ["p"] = mobile, ["t"] = 4 }, ["m"] = 4, ["n"] = true, ["w"] = true, ["x"] = 1
+        });
 
         private static void Reset()
         {
@@ -90,6 +77,7 @@ namespace LannoTix.Tests.Support
             Reset();
             AppConfig.IsSmsApp = false;
             CrossConnectivity.Force(null);
+            CrossPermissions.Answer = Plugin.Permissions.Abstractions.PermissionStatus.Granted;
             Phone.Out = Console.Out;
             await Server.DisposeAsync();
         }

@@ -33,6 +33,19 @@ namespace LannoTix.Tests.Jobs.Desktop
         }
 
         [Fact]
+        public async Task DataFilesWithoutPracticeSoftwareAreNotSent()
+        {
+            await using var desktop = await DesktopProgram.StartAsync();
+            desktop.SignIn();
+            Screen.Tap("Synchronisation");
+            Assert.Contains("Label: Aucun logiciel trouvé", Screen.Show());
+
+            Screen.Tap("Envoyer les fichiers");
+
+            Assert.Contains("Label: Envoi interrompu : Aucun logiciel trouvé", Screen.Show());
+        }
+
+        [Fact]
         public async Task PatientsSentToTheServerAreKnownOnTheNextCheck()
         {
             await using var desktop = await DesktopProgram.StartAsync(true);

@@ -12,25 +12,26 @@ namespace LannoTix.Tests.Jobs.MainPhone
 {
     /// <summary>
     /// B1 agenda, B2 week template (orphan: through its view model), B5 book an appointment, B6 appointments to confirm,
-    /// B7 latest notifications. The server holds appointments to confirm today and tomorrow at 10:00, booked from elsewhere.
+    /// B7 latest notifications.
     /// </summary>
     public class AppointmentJobsTests
     {
-        private static async Task<TestServer> WithAppointmentToConfirm()
+        /// <summary>Signs in once the server holds appointments to confirm at 10:00 on those days from today, booked from elsewhere.</summary>
+        private static async Task<TestServer> WithAppointmentsToConfirm(params int[] days)
         {
             var server = await TestServer.StartAsync();
-            foreach (var day in new[] { DateTime.Today, DateTime.Today.AddDays(1) })
+            foreach (var day in days)
                 await server.Post("Appointment", new NewRdvModel
                 {
-                    NewSlot = true, Date = day, StartHour = "10:00", Duration = 30, LastName = "Dupont", IsNewPatient = true, IsRdvConfirmed = false
+                    NewSlot = true, Date = DateTime.Today.AddDays(day), StartHour = "10:00", Duration = 30, LastName = "Dupont", IsNewPatient = true, IsRdvConfirmed = false
                 });
-            return await MainPhone.SignIn(server);
+            return MainPhone.SignIn(server);
         }
 
         [Fact]
         public async Task TheAgendaShowsTodaysAppointmentAndCountsItToConfirm()
         {
-            await using var server = await WithAppointmentToConfirm();
+            await using var server = await WithAppointmentsToConfirm(0);
             Screen.Tap("Agenda");
             var agenda = Screen.Show();
             Assert.Contains("Label#SlotsToConfirm: 1", agenda);
@@ -40,7 +41,7 @@ namespace LannoTix.Tests.Jobs.MainPhone
         [Fact]
         public async Task AppointmentsToConfirmListsTheComingOneOnHoldAndOpensIt()
         {
-            await using var server = await WithAppointmentToConfirm();
+            await using var server = await WithAppointmentsToConfirm(-1, 1);
             Screen.Tap("RDV à confirmer");
             var list = Screen.Show();
             Assert.Contains("List#List: 1 rows", list);
@@ -52,7 +53,7 @@ namespace LannoTix.Tests.Jobs.MainPhone
         [Fact]
         public async Task TheLatestNotificationsShowTheNewAppointment()
         {
-            await using var server = await WithAppointmentToConfirm();
+            await using var server = await WithAppointmentsToConfirm(1);
             Screen.Tap("Notifications");
             Assert.Contains("Vous avez ajouté un rendez-vous (non confirmé) avec Dupont", Screen.Show());
         }
@@ -62,7 +63,7 @@ namespace LannoTix.Tests.Jobs.MainPhone
         {
             await using var server = await TestServer.StartAsync();
             await server.Post("Patient", new PatientEditModelApi(new Patient { LastName = "Bernard", FirstName = "Jules" }, new PhysicianPatientRelation()));
-            await MainPhone.SignIn(server);
+            MainPhone.SignIn(server);
             Screen.Tap("Nouveau RDV");
             Screen.Tap("[0]");
             Screen.Tap("NewSlotButton");

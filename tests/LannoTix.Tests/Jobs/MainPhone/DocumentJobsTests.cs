@@ -5,8 +5,8 @@ using FormsPlatform;
 using LannoTix.Interfaces;
 using LannoTix.Models.Local;
 using LannoTix.Tests.Support;
-using Mobile.Core.Helpers;
 using LannoTix.ViewModels.Documents;
+using Mobile.Core.Helpers;
 using Xamarin.Essentials;
 using Xunit;
 
@@ -20,7 +20,7 @@ namespace LannoTix.Tests.Jobs.MainPhone
         {
             await using var server = await TestServer.StartAsync();
             await server.PostFile("bilan.pdf", "%PDF-1.4 bilan", new { Title = "Bilan initial" });
-            await MainPhone.SignIn(server);
+            MainPhone.SignIn(server);
             Screen.Tap("Documents");
             Screen.Back();
             Assert.Contains("Bilan initial", Screen.Show());
@@ -33,18 +33,70 @@ namespace LannoTix.Tests.Jobs.MainPhone
         }
 
         [Fact]
+        public async Task ADocumentDeletedFromTheAccountAfterTheWarningIsDeletedOnTheServer()
+        {
+            await using var server = await TestServer.StartAsync();
+            await server.PostFile("bilan.pdf", "%PDF-1.4 bilan", new { Title = "Bilan initial" });
+            MainPhone.SignIn(server);
+            Screen.Tap("Documents");
+            Screen.Back();
+            Screen.Tap("AwesomeLabelV5");
+            Screen.Tap("Supprimer");
+            Assert.Contains("Alert: Suppression", Screen.Show());
+            Screen.Answer("Continuer");
+            Assert.Contains("\"id\":true", await server.Held("Document"));
+        }
+
+        [Fact]
+        public async Task ADocumentsNewTitleIsSavedOnTheServer()
+        {
+            await using var server = await TestServer.StartAsync();
+            await server.PostFile("bilan.pdf", "%PDF-1.4 bilan", new { Title = "Bilan initial" });
+            MainPhone.SignIn(server);
+            Screen.Tap("Documents");
+            Screen.Back();
+            Screen.Tap("Bilan initial");
+            Screen.Tap("Modifier");
+            Screen.Type("Bilan initial", "Bilan final");
+            Screen.Tap("Mettre à jour");
+            Assert.Contains("Bilan final", await server.Held("Document"));
+        }
+
+        [Fact]
+        public async Task ADocumentSentLaterWaitsInTheQueueUntilSentFromIt()
+        {
+            await using var server = await MainPhone.SignIn();
+            PickFile();
+            Screen.Tap("Nouveau document");
+            Screen.Tap("Ajouter une pièce jointe");
+            Screen.Tap("Envoyer plus tard");
+            Assert.Contains("ordonnance.pdf | Statut : En attente.", Screen.Show());
+            Assert.Equal("[]", await server.Held("Document"));
+
+            Screen.Tap("PlaneDeparture");
+            HeadlessPlatform.Wait(TimeSpan.FromSeconds(1));
+            Assert.Contains("ordonnance.pdf", await server.Held("Document"));
+        }
+
+        [Fact]
         public async Task APickedAttachmentSentFromNewDocumentReachesTheServer()
         {
             await using var server = await MainPhone.SignIn();
-            var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "ordonnance.pdf");
-            File.WriteAllText(file, "%PDF-1.4 ordonnance");
-            MediaPicker.NextFile = file;
+            PickFile();
             Screen.Tap("Nouveau document");
             Screen.Tap("Ajouter une pièce jointe");
             MainPhone.Vm<NewDocumentViewModel>().DocumentInfo.Title = "Ordonnance";
             Screen.Tap("Envoyer");
             HeadlessPlatform.Wait(TimeSpan.FromSeconds(1));
             Assert.Contains("Ordonnance", await server.Held("Document"));
+        }
+
+        /// <summary>The file the phone's picker gives next.</summary>
+        private static void PickFile()
+        {
+            var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "ordonnance.pdf");
+            File.WriteAllText(file, "%PDF-1.4 ordonnance");
+            MediaPicker.NextFile = file;
         }
     }
 }

@@ -21,10 +21,10 @@ namespace LannoTix.Tests.Jobs.MainPhone
     /// </summary>
     internal static class MainPhone
     {
-        public static async Task<TestServer> SignIn(bool toHome = true) => await SignIn(await TestServer.StartAsync(), toHome);
+        public static async Task<TestServer> SignIn(bool toHome = true) => SignIn(await TestServer.StartAsync(), toHome);
 
         /// <summary>Signs in against a server already holding what the test put there.</summary>
-        public static Task<TestServer> SignIn(TestServer server, bool toHome = true)
+        public static TestServer SignIn(TestServer server, bool toHome = true)
         {
             // As in a fresh process: IsSmsApp false (the SMS app's tests set it) and no settings in memory.
             AppConfig.IsSmsApp = false;
@@ -42,7 +42,7 @@ namespace LannoTix.Tests.Jobs.MainPhone
                 Screen.Tap("Valider");
                 Screen.Back();
             }
-            return Task.FromResult(server);
+            return server;
         }
 
         /// <summary>The page the user sees: the last modal, else the current page of the navigation (and of its tabs).</summary>

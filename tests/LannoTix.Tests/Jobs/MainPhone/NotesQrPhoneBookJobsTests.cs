@@ -1,9 +1,11 @@
+using System;
 using System.Threading.Tasks;
 using Android.Host;
 using FormsPlatform;
 using LannoTix.Models.Api;
 using LannoTix.Models.Db;
 using LannoTix.Tests.Support;
+using LannoTix.ViewModels.Notes;
 using Xunit;
 
 namespace LannoTix.Tests.Jobs.MainPhone
@@ -12,7 +14,7 @@ namespace LannoTix.Tests.Jobs.MainPhone
     public class NotesQrPhoneBookJobsTests
     {
         [Fact]
-        public async Task ANewNoteIsSavedOnTheServerListedInMyNotesThenDeletedAfterTheConfirmation()
+        public async Task ANewNoteIsSavedOnTheServerListedInMyNotesEditedThenDeletedAfterTheConfirmation()
         {
             await using var server = await MainPhone.SignIn();
             Screen.Tap("Nouvelle note");
@@ -22,11 +24,26 @@ namespace LannoTix.Tests.Jobs.MainPhone
 
             Screen.Tap("Notes");
             Screen.Tap("Mes notes");
-            Assert.Contains("Rappeler la mutuelle", Screen.Show());
+            Screen.Tap(DateTime.Today.ToString("dd/MM/yyyy"));
+            Screen.Type("InnerEditor", "Rappeler la mutuelle lundi");
+            Screen.Tap("Mettre à jour");
+            Assert.Contains("Rappeler la mutuelle lundi", Screen.Show());
+            Assert.Contains("Rappeler la mutuelle lundi", await server.Held("Note"));
+
             Screen.Tap("TrashAlt");
             Screen.Answer("Oui");
             Assert.Contains("La note a bien été supprimée", Screen.Show());
             Assert.Contains("\"id\":true", await server.Held("Note"));
+        }
+
+        [Fact]
+        public async Task ANoteNeverSavedCannotBeDeleted()
+        {
+            await using var server = await MainPhone.SignIn();
+            var note = new CreateOrUpdateNoteViewModel();
+            Assert.False(await note.Delete());
+            HeadlessPlatform.RunUntilIdle();
+            Assert.Equal("Cette note n'a pas encore été créée.", note.MessageBox.Message);
         }
 
         [Fact]
@@ -40,19 +57,19 @@ namespace LannoTix.Tests.Jobs.MainPhone
         }
 
         [Fact]
-        public async Task ThePatientsGoToThePhoneContactsOnceTheUserAllowsIt()
+        public async Task ThePatientsGoToThePhoneContactsWhenTheUserAllowsItAndLeaveThemOnRequest()
         {
             await using var server = await TestServer.StartAsync();
             await server.Post("Patient", new PatientEditModelApi(new Patient { LastName = "Dupont", FirstName = "Léa", PhoneNumbers = new() { new PhoneNumber { Phone = "0612345678" } } },
                 new PhysicianPatientRelation()));
-            await MainPhone.SignIn(server, toHome: false);
+            MainPhone.SignIn(server, toHome: false);
             Screen.Tap("ContactMenuItem");
             Screen.Pick("Aucune", "Manuelle");
             Screen.Tap("Ajouter/Mettre à jour les contacts");
-            foreach (var permission in Phone.AskedPermissions())
-                Phone.SetPermission(permission, true);
-            HeadlessPlatform.RunUntilIdle();
             Assert.Contains(Contacts.List(), c => c.StartsWith("Léa Dupont: 06"));
+
+            Screen.Tap("Supprimer les contacts");
+            Assert.DoesNotContain(Contacts.List(), c => c.StartsWith("Léa Dupont"));
         }
     }
 }

@@ -82,17 +82,32 @@ namespace LannoTix.Tests.Jobs.PhoneSms
         }
 
         [Fact]
-        public async Task APhysicianAccountCreatedOnThePhoneCanSignIn()
+        public async Task ATakenIdentifierIsRefusedThenTheCreatedAccountCanSignIn()
         {
             await using var phone = await SmsPhone.StartAsync();
             Screen.Tap("Créer un compte");
             Screen.Tap("Praticien");
             var vm = (CreateAccountViewModel)Application.Current.MainPage.Navigation.ModalStack.Last().BindingContext;
+            FillAccount(vm, "kine.martin");
+            Assert.Contains("Cet identifiant est déjà utilisé.", Screen.Show());
+
+            Screen.Tap("Modifier");
+            FillAccount(vm, "louis.petit");
+            Assert.Contains("Compte créé", Screen.Show());
+            Screen.Tap("Fermer");
+            Screen.Tap("Retour");
+            SmsPhone.SignIn("louis.petit", "secret1");
+            Assert.Contains("ParametersView", Screen.Show());
+        }
+
+        /// <summary>The three steps (the entries have neither name nor placeholder: their view model takes the input), then the summary.</summary>
+        private static void FillAccount(CreateAccountViewModel vm, string userName)
+        {
             vm.LastName = "Petit";
             vm.FirstName = "Louis";
             Screen.Tap("Continuer");
             vm.Email = "louis.petit@example.org";
-            vm.UserName = "louis.petit";
+            vm.UserName = userName;
             vm.Password = "secret1";
             Screen.Tap("Continuer");
             vm.Address = "3 rue Haute";
@@ -100,12 +115,6 @@ namespace LannoTix.Tests.Jobs.PhoneSms
             vm.City = "Lyon";
             Screen.Tap("Continuer");
             Screen.Tap("Creer mon compte");
-            Assert.Contains("Compte créé", Screen.Show());
-
-            Screen.Tap("Fermer");
-            Screen.Tap("Retour");
-            SmsPhone.SignIn("louis.petit", "secret1");
-            Assert.Contains("ParametersView", Screen.Show());
         }
 
         [Fact]

@@ -1,10 +1,12 @@
 using System;
-using System.Linq;
 using System.Threading.Tasks;
 using Android.Host;
 using FormsPlatform;
 using LannoTix.Models.Local;
 using LannoTix.Tests.Support;
+using Plugin.Connectivity;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
 using Xunit;
 
 namespace LannoTix.Tests.Jobs.PhoneSms
@@ -79,6 +81,18 @@ namespace LannoTix.Tests.Jobs.PhoneSms
         }
 
         [Fact]
+        public async Task SmsToAllPatientsOfflineAsksToConnect()
+        {
+            await using var phone = await StartWithOnePatient();
+            Screen.Tap("SMS à tous les patients");
+            CrossConnectivity.Force(false);
+            Screen.Tap("Envoyer");
+
+            Assert.Contains("Connectez vous à internet pour envoyer un SMS à tous vos patients.", Screen.Show());
+            Assert.Empty(Phone.Outbox);
+        }
+
+        [Fact]
         public async Task SmsToADaysPatientsTextsTheSelectedOnes()
         {
             await using var phone = await StartWithOnePatient();
@@ -118,6 +132,11 @@ namespace LannoTix.Tests.Jobs.PhoneSms
 
             Screen.Tap("[0]");
             Assert.Contains("Envoyé au 0612345678", Screen.Show());
+
+            Screen.Back();
+            Screen.Tap("Nettoyer");
+            Screen.Answer("Supprimer");
+            Assert.Contains("RemindersSentList: 0 rows", Screen.Show());
         }
 
         [Fact]
@@ -131,6 +150,22 @@ namespace LannoTix.Tests.Jobs.PhoneSms
 
             Assert.True(UserSettings.Current.IsAutoSmsReminderActivated);
             Assert.Contains("HomeView", Screen.Show());
+        }
+
+        [Fact]
+        public async Task RefusingTheSmsPermissionTurnsAutomaticRemindersOff()
+        {
+            await using var phone = await StartWithOnePatient();
+            Phone.SetPermission("SEND_SMS", false);
+            CrossPermissions.Answer = PermissionStatus.Denied;
+            Screen.Tap("Configurer");
+            Screen.Tap("SMS");
+            Screen.Tap("Activer les rappel SMS automatiques depuis ce téléphone");
+            Screen.Answer("OK");
+            Assert.Contains("Vous devez autoriser l'application à envoyer des SMS.", Screen.Show());
+            Screen.Answer("Ok");
+
+            Assert.False(UserSettings.Current.IsAutoSmsReminderActivated);
         }
     }
 }

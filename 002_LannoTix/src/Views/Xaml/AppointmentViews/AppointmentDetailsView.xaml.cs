@@ -66,8 +66,9 @@ namespace LannoTix.Views.Xaml.AppointmentViews
         /// </summary>
         private void AppointmentViewModelOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
+            // The view model raises its changes from background work; the panel is read and changed on the main thread.
             if (e.PropertyName == nameof(AppointmentViewModel.Appointment))
-                SetAppointmentActions();
+                Device.BeginInvokeOnMainThread(SetAppointmentActions);
         }
         
         /// <summary>
