@@ -17,6 +17,7 @@ using LannoTix.Models.Db;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Mobile.Core.Helpers;
 using Mobile.Core.Interfaces;
@@ -52,6 +53,7 @@ namespace LannoTix.Server
             builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port));
             builder.Logging.SetMinimumLevel(LogLevel.Warning).AddFilter("Microsoft.AspNetCore.Server.Kestrel", LogLevel.Error);
             var s = new Store(builder.Configuration["seed"]);
+            builder.Services.AddSingleton(s); // for an in-process host to read what it holds
             var app = builder.Build();
 
             // One request at a time over the store; refusals become {"Message": ...}.

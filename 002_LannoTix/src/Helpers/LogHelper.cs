@@ -117,10 +117,13 @@ namespace LannoTix.Helpers
                 // A default id of zero means the key was already known and nothing new was saved.
                 var lastId = AddToTemp(e);
 
-                await new RestServiceBase()
-                    .PostJson<object>(AccessPoint.ApiName[ApiAccessPoint.Error], e, false);
-                
-                RemoveFromTemp(lastId);
+                var rest = new RestServiceBase();
+                await rest.PostJson<object>(AccessPoint.ApiName[ApiAccessPoint.Error], e, false);
+
+                if (rest.IsSuccess)
+                {
+                    RemoveFromTemp(lastId);
+                }
             }
             catch (Exception)
             {

@@ -19,9 +19,7 @@ namespace LannoTix.Tests.Desktop
         [Fact]
         public async Task AWrongPasswordShowsTheMessageThenTheSeededAccountReachesTheHome()
         {
-            var dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "stubs/Server/seed.json")))
-                dir = Path.GetDirectoryName(dir);
+            var dir = LannoTix.Tests.Support.TestServer.RepoRoot;
             var server = LannoTix.Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--seed", Path.Combine(dir, "stubs/Server/seed.json") });
             await server.StartAsync();
             Environment.SetEnvironmentVariable("LANNOTIX_BASE_URL", server.Urls.First() + "/");

@@ -35,9 +35,7 @@ namespace LannoTix.Tests.Server
 
         public async Task InitializeAsync()
         {
-            var dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "stubs/Server/seed.json")))
-                dir = Path.GetDirectoryName(dir);
+            var dir = LannoTix.Tests.Support.TestServer.RepoRoot;
             _server = Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--seed", Path.Combine(dir, "stubs/Server/seed.json") });
             await _server.StartAsync();
             RestServiceBase.BaseUrl = _server.Urls.First() + "/";

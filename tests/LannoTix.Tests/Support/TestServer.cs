@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Mobile.Core.Services;
@@ -36,12 +37,7 @@ namespace LannoTix.Tests.Support
             await App.DisposeAsync();
         }
 
-        private static string FindRoot()
-        {
-            var dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "stubs/Server/seed.json")))
-                dir = Path.GetDirectoryName(dir);
-            return dir;
-        }
+        /// <summary>The checkout this file was built from, wherever the build output went.</summary>
+        private static string FindRoot([CallerFilePath] string file = null) => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "../../.."));
     }
 }
