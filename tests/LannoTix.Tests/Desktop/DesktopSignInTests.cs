@@ -1,10 +1,7 @@
-using System;
-using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
 using FormsPlatform;
 using LannoTix.Desktop;
-using Microsoft.AspNetCore.Builder;
+using LannoTix.Tests.Support;
 using Xamarin.Forms;
 using Xunit;
 
@@ -19,12 +16,7 @@ namespace LannoTix.Tests.Desktop
         [Fact]
         public async Task AWrongPasswordShowsTheMessageThenTheSeededAccountReachesTheHome()
         {
-            var dir = LannoTix.Tests.Support.TestServer.RepoRoot;
-            var server = LannoTix.Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--seed", Path.Combine(dir, "stubs/Server/seed.json") });
-            await server.StartAsync();
-            Environment.SetEnvironmentVariable("LANNOTIX_BASE_URL", server.Urls.First() + "/");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory().FullName);
-            try
+            await using (await TestServer.StartAsync())
             {
                 HeadlessPlatform.Init(Device.WPF);
                 new MainWindow();
@@ -39,11 +31,6 @@ namespace LannoTix.Tests.Desktop
                 Screen.Type("PasswordEntry", "motdepasse");
                 Screen.Tap("Se connecter");
                 Assert.Contains("WpfHomeView", Screen.Show());
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("LANNOTIX_BASE_URL", null);
-                await server.DisposeAsync();
             }
         }
     }

@@ -1,14 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using LannoTix.Models.Api;
 using LannoTix.Models.Db;
-using LannoTix.Server;
+using LannoTix.Tests.Support;
 using LannoTix.WebServices;
-using Microsoft.AspNetCore.Builder;
-using Mobile.Core.Services;
 using Xunit;
 
 namespace LannoTix.Tests.Server
@@ -20,7 +17,7 @@ namespace LannoTix.Tests.Server
     [Collection("RestServiceBase.BaseUrl")]
     public class ServerTests : IAsyncLifetime
     {
-        private WebApplication _server;
+        private TestServer _server;
 
         /// <summary>
         /// The app's client, holding the token it signed in with where the app keeps it in its
@@ -35,10 +32,7 @@ namespace LannoTix.Tests.Server
 
         public async Task InitializeAsync()
         {
-            var dir = LannoTix.Tests.Support.TestServer.RepoRoot;
-            _server = Program.Build(new[] { "--urls", "http://127.0.0.1:0", "--seed", Path.Combine(dir, "stubs/Server/seed.json") });
-            await _server.StartAsync();
-            RestServiceBase.BaseUrl = _server.Urls.First() + "/";
+            _server = await TestServer.StartAsync();
         }
 
         public async Task DisposeAsync()
