@@ -44,11 +44,12 @@ namespace FormsPlatform
             return sb.ToString();
         }
 
-        /// <summary>Taps a button, toolbar item, tab, switch, check box, gesture recognizer, cell or list row ("[2]", "list[2]").</summary>
+        /// <summary>Taps a button, toolbar item, tab, switch, check box, gesture recognizer, cell or list row ("[2]", "list[2]");
+        /// a view that carries a located tap recognizer also gets the tap's place, as a renderer sends it.</summary>
         public static void Tap(string target) => Do(() =>
         {
             var row = Regex.Match(target, @"^(.*)\[(\d+)\]$");
-            if (row.Success)
+            if (row.Success && Find(target, CanTap, true) == null)
             {
                 var list = (ListView)Find(row.Groups[1].Value == "" ? null : row.Groups[1].Value, e => e is ListView);
                 var rows = Rows(list).Where(r => !r.Header).ToList();
@@ -58,7 +59,16 @@ namespace FormsPlatform
                 TapRow(list, rows[index].Cell);
                 return;
             }
-            TapElement(Find(target, CanTap), target);
+            var e = Find(target, CanTap);
+            TapElement(e, target);
+            TapLocated(e);
+        });
+
+        /// <summary>Pulls a pull-to-refresh layout down as a finger does, so that it refreshes.</summary>
+        public static void Pull(string target) => Do(() =>
+        {
+            var layout = Find(target, e => e.GetType().GetMethod("Pull", System.Type.EmptyTypes) != null);
+            ((Action)Delegate.CreateDelegate(typeof(Action), layout, "Pull"))();
         });
 
         /// <summary>Types into an entry, editor or search bar (found by name, text or placeholder).</summary>
@@ -175,18 +185,24 @@ namespace FormsPlatform
         }
 
         /// <summary>x:Names from the XAML name scopes met on the way; the outer scope (the page's) names first. Date and time
-        /// pickers with no name go by their place among all those of the page, list rows included: date[0], time[1]…</summary>
+        /// pickers, entries and editors with no name go by their place among all those of the page, list rows included: date[0],
+        /// time[1], entry[2], editor[0]…; so do views with a tap gesture and no text on them, by their type: CalendarRow[3].</summary>
         static Dictionary<object, string> Names(IEnumerable<Element> elements, IEnumerable<Element> all)
         {
             var names = new Dictionary<object, string>();
             foreach (var scope in elements.Select(e => NameScope.GetNameScope(e)).OfType<NameScope>().Distinct())
                 foreach (var pair in (Dictionary<object, string>)ScopeNames.GetValue(scope))
                     names.TryAdd(pair.Key, pair.Value);
-            foreach (var kind in all.Where(e => e is DatePicker || e is TimePicker).GroupBy(e => e is DatePicker ? "date" : "time"))
-                foreach (var (picker, i) in kind.Select((p, i) => (p, i)).Where(p => string.IsNullOrEmpty(p.p.AutomationId)))
-                    names.TryAdd(picker, $"{kind.Key}[{i}]");
+            foreach (var kind in all.Where(e => Kind(e) != null).GroupBy(Kind))
+                foreach (var (field, i) in kind.Select((p, i) => (p, i)).Where(p => string.IsNullOrEmpty(p.p.AutomationId)))
+                    names.TryAdd(field, $"{kind.Key}[{i}]");
+            foreach (var kind in all.Where(e => e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()).GroupBy(e => e.GetType().Name))
+                foreach (var (view, i) in kind.Select((v, i) => (v, i)).Where(v => string.IsNullOrEmpty(v.v.AutomationId) && Walk(v.v, true).All(x => Text(x) == "")))
+                    names.TryAdd(view, $"{kind.Key}[{i}]");
             return names;
         }
+
+        static string Kind(Element e) => e switch { DatePicker _ => "date", TimePicker _ => "time", Entry _ => "entry", Editor _ => "editor", _ => null };
 
         static string Line(Element e, Dictionary<object, string> names)
         {
@@ -295,8 +311,9 @@ namespace FormsPlatform
                     yield return span.Text;
         }
 
-        /// <summary>The element that fits, by x:Name or AutomationId, then by its text, then by a part of its text.</summary>
-        static Element Find(string target, Func<Element, bool> fits)
+        /// <summary>The element that fits, by x:Name or AutomationId, then by its text, then by a part of its text (by name
+        /// only: the named one or null).</summary>
+        static Element Find(string target, Func<Element, bool> fits, bool byName = false)
         {
             var chain = HeadlessPlatform.Chain();
             if (chain.Count == 0)
@@ -306,8 +323,9 @@ namespace FormsPlatform
             var all = elements.Concat(chain.SelectMany(p => p.ToolbarItems))
                 .Concat(chain.OfType<MultiPage<Page>>().SelectMany(m => m.Children)).Where(fits).ToList();
             if (target == null)
-                return all.FirstOrDefault() ?? throw new ArgumentException("No list on the screen");
-            return OnTop(all.Where(e => (names.TryGetValue(e, out var n) && n == target) || e.AutomationId == target))
+                return all.FirstOrDefault() ?? throw new ArgumentException("Nothing on the screen for that");
+            var named = OnTop(all.Where(e => (names.TryGetValue(e, out var n) && n == target) || e.AutomationId == target));
+            return byName ? named : named
                 ?? OnTop(all.Where(e => Texts(e).Any(t => Same(t, target))))
                 ?? OnTop(all.Where(e => Texts(e).Any(t => t?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0)))
                 ?? throw new ArgumentException($"No element '{target}' on the screen for that");
@@ -342,7 +360,7 @@ namespace FormsPlatform
             if (e is MenuItem || e is Button || e is ImageButton || e is Switch || e is CheckBox || e is RadioButton || (e is Page p && p.Parent is MultiPage<Page>))
                 return true;
             for (var x = e; x != null && !(x is Page); x = x.Parent)
-                if ((x is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) || x.Parent is ListView)
+                if ((x is View v && v.GestureRecognizers.Any(r => r is TapGestureRecognizer || Located(r) != null)) || x.Parent is ListView)
                     return true;
             return e is Label l && l.FormattedText != null && l.FormattedText.Spans.Any(s => s.GestureRecognizers.Count > 0);
         }
@@ -398,6 +416,21 @@ namespace FormsPlatform
                 }
             }
         }
+
+        /// <summary>Sends the centre of the tapped element, in their carrier's coordinates, to the located tap recognizers of the
+        /// views it lies in, as their renderer does; those are the app's own and do no detection themselves.</summary>
+        static void TapLocated(Element e)
+        {
+            if (!(e is View tapped))
+                return;
+            var (x, y) = (tapped.Width / 2, tapped.Height / 2);
+            for (var v = tapped; v != null; x += v.X, y += v.Y, v = v.Parent as View)
+                foreach (var r in v.GestureRecognizers.Where(r => Located(r) != null).ToList())
+                    ((Action<float, float>)Delegate.CreateDelegate(typeof(Action<float, float>), r, Located(r)))((float)x, (float)y);
+        }
+
+        /// <summary>A located tap recognizer's SendTapped(x, y), by its shape.</summary>
+        static MethodInfo Located(IGestureRecognizer r) => r.GetType().GetMethod("SendTapped", new[] { typeof(float), typeof(float) });
 
         static void TapRow(ListView list, Cell cell)
         {
