@@ -534,7 +534,8 @@ namespace LannoTix.Server
             bool Hit(Appointment x) => criteria == AppointmentSummaryCriteria.BookedThatDay ? _created[x.Id].Date == date.Date
                 : criteria == AppointmentSummaryCriteria.StartThatDay ? x.StartDateTime.Date == date.Date
                 : x.LastModificationDate >= date.Date;
-            var summaries = OfficeBookings(user).Where(x => x.StartDateTime >= now && (string.IsNullOrEmpty(physicianId) || x.PhysicianId == physicianId))
+            // "-1" is the whole office.
+            var summaries = OfficeBookings(user).Where(x => x.StartDateTime >= now && (string.IsNullOrEmpty(physicianId) || physicianId == "-1" || x.PhysicianId == physicianId))
                 .GroupBy(x => x.PatientId.Value).Where(g => g.Any(Hit)).Select(g =>
                 {
                     var patient = Pat(g.Key);

@@ -90,7 +90,7 @@ namespace LannoTix.Server
             app.MapGet("/api/Office", (HttpContext c) => Json(s.Office(s.Me(c))));
             app.MapGet("/api/Office/Shared", (HttpContext c) => Json(s.Shared(s.Me(c))));
             app.MapGet("/api/Parameters", (HttpContext c, string lmd = null) => s.Parameters(s.Me(c), D(lmd)) is PhysicianParameters p ? Json(p) : Results.StatusCode(304));
-            app.MapGet("/api/Motive", (HttpContext c, string lmd = null, int count = -1) => Json(s.Motives(s.Me(c), D(lmd), count)));
+            app.MapGet("/api/Motive", (HttpContext c) => Json(s.Motives(s.Me(c))));
             app.MapGet("/api/Asset", (HttpContext c) => Json(s.Assets(s.Me(c))));
             app.MapGet("/api/Tutorial", (HttpContext c) => Json(s.Tutorials(s.Me(c))));
 

@@ -41,6 +41,7 @@ namespace LannoTix.Server
         public List<WeekType> WeekTypes = new List<WeekType>();
         public List<DocumentationTitleApi> Tutorials = new List<DocumentationTitleApi>();
         public List<SeedVersion> Versions = new List<SeedVersion>();
+        public List<NotificationModel> Notifications = new List<NotificationModel>();
     }
 
     public class SeedUser
@@ -132,6 +133,12 @@ namespace LannoTix.Server
             }
             foreach (var asset in _portal.Assets)
                 asset.LastModificationDate = Tick();
+            // Notifications with their author, e.g. a patient's message.
+            foreach (var notification in _portal.Notifications)
+            {
+                notification.LastModificationDate = Tick();
+                _notifications.Add(notification);
+            }
         }
 
         private static DateTime Now => DateTime.SpecifyKind(DateTime.Now, DateTimeKind.Unspecified);
@@ -347,13 +354,12 @@ namespace LannoTix.Server
         }
 
         /// <summary>
-        /// With the app's newest date and count, an unchanged list comes back empty.
+        /// Always in full: the app compares the newest date and the count with its copy itself.
         /// </summary>
-        public List<Motive> Motives(Account user, DateTime lmd, int count)
+        public List<Motive> Motives(Account user)
         {
             var offices = OfficesOf(user.PhysicianId);
-            var motives = _portal.Motives.Where(x => offices.Contains(x.OfficeId) && !x.IsDeleted).ToList();
-            return count > 0 && motives.Count == count && motives.Max(x => x.LastModificationDate) == lmd ? new List<Motive>() : motives;
+            return _portal.Motives.Where(x => offices.Contains(x.OfficeId) && !x.IsDeleted).ToList();
         }
 
         public List<Asset> Assets(Account user)
