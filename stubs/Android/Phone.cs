@@ -55,6 +55,9 @@ namespace Android.Host
         /// <summary>The app's private storage.</summary>
         public static string DataDir { get; private set; }
 
+        /// <summary>The installed app's assets, assets/ beside its manifest as in an APK: where file:///android_asset/ points.</summary>
+        public static string AssetsDir { get; private set; }
+
         public static Activity Foreground { get; private set; }
 
         /// <summary>The SIM cards inserted (host knob), in slot order.</summary>
@@ -94,6 +97,7 @@ namespace Android.Host
             PackageName = (string)manifest.Attribute("package");
             VersionName = (string)manifest.Attribute(android + "versionName");
             DataDir = Directory.CreateDirectory(dataDir).FullName;
+            AssetsDir = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(manifestPath)), "assets");
             Application.Context = new Application();
             _alarmClock?.Dispose();
             // Alarms fire on the main thread when their time comes, once the app's UI runs.
@@ -103,6 +107,9 @@ namespace Android.Host
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() => _ = FireDueAlarms());
             }, null, 1000, 1000);
         }
+
+        /// <summary>The file a file:///android_asset/ address names, else the address as it is.</summary>
+        public static string AssetFile(string url) => url.StartsWith("file:///android_asset/") ? Path.Combine(AssetsDir, url.Substring(22)) : url;
 
         /// <summary>A folder of the app's storage (files, cache ...).</summary>
         internal static Java.IO.File Folder(string name) => new Java.IO.File(Directory.CreateDirectory(Path.Combine(DataDir, name)).FullName);
