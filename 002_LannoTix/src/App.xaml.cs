@@ -250,7 +250,7 @@ namespace LannoTix
 
         protected override void OnResume()
         {
-            // Handle when your app resumes
+            RaiseOnActivated();
         }
 
         /// <summary>

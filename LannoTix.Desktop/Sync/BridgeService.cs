@@ -60,9 +60,10 @@ namespace LannoTix.Desktop.Sync
             }
         }
 
+        /// <summary>Véga is read through ODBC here, in place of OLE DB: present when the ODBC driver is.</summary>
         public bool HasOledbDrivers()
         {
-            return OperatingSystem.IsWindows();
+            return HasOdbcDrivers();
         }
 
         /// <summary>

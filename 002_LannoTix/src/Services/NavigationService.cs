@@ -63,8 +63,6 @@ namespace LannoTix.Services
             var homePage = Device.RuntimePlatform == Device.WPF ? new WpfHomeView() : (Page)new HomeView(pushData);
 
             _currentMainPage = new NavigationPageBase(homePage);
-
-            _currentMainPage = new NavigationPageBase(new HomeView(pushData));
             Application.Current.MainPage = _currentMainPage;
 
             // Setup comes before the SMS warning: an unconfigured app opens its parameters page

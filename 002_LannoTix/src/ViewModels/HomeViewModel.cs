@@ -122,6 +122,7 @@ namespace LannoTix.ViewModels
         /// </summary>
         public static async Task Logout()
         {
+            await Helpers.PushTokenService.DeleteToken();
             GlobalSettings.Current.AutoConnect = false;
             GlobalSettings.Current.LastPassword = null;
             GlobalSettings.Save();

@@ -193,6 +193,7 @@ namespace LannoTix.ViewModels.Sync
         public SyncPatientViewModel()
         {
             SyncVerificationViewModel = new SyncVerificationViewModel(Initialize);
+            Messages.CollectionChanged += (s, e) => Message = string.Join(Environment.NewLine, Messages);
         }
 
         public async Task Initialize()

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using FormsPlatform;
+using LannoTix.Desktop.Sync;
 using LannoTix.Models.Api;
 using LannoTix.Models.Db;
 using LannoTix.Models.Local;
@@ -13,7 +15,7 @@ using Xunit;
 namespace LannoTix.Tests.Jobs.Desktop
 {
     /// <summary>
-    /// C2–C4: the desktop program signed in as kine.martin beside the practice database stand-in
+    /// C1–C4: the desktop program signed in as kine.martin beside the practice database stand-in
     /// (4 patients, practitioners MARTIN Claire and DURAND Paul, a substitute).
     /// </summary>
     public class PracticeSyncJobsTests
@@ -30,6 +32,18 @@ namespace LannoTix.Tests.Jobs.Desktop
 
             // The database's folder holds the database file alone.
             Assert.Contains("Label: 1 fichier(s) envoyé(s)", Screen.Show());
+        }
+
+        [Fact]
+        public async Task AnEmptyPracticeDatabaseEndsOnTheReadError()
+        {
+            await using var desktop = await DesktopProgram.StartAsync();
+            Environment.SetEnvironmentVariable(BridgeService.VegaDbVariable, "Driver=SQLite3;Database=" + Path.Combine(Directory.CreateTempSubdirectory().FullName, "vega.db"));
+            desktop.SignIn();
+
+            Screen.Tap("Synchronisation");
+
+            Assert.Contains("Label#TitleLabel: Erreur de lecture", Screen.Show());
         }
 
         [Fact]
@@ -64,6 +78,7 @@ namespace LannoTix.Tests.Jobs.Desktop
             Assert.Contains("{Tous|Nouveaux (3)|Mis à jour (1)}", Screen.Show());
             Screen.Tap("Envoyer tout");
             HeadlessPlatform.Wait(TimeSpan.FromSeconds(3));
+            Assert.Contains("Label: 3 patient(s) créé(s)" + Environment.NewLine + "1 patient(s) mis à jour", Screen.Show());
             Screen.Tap("Vérifier les nouveaux patients");
 
             Assert.Contains("{Tous|Nouveaux (0)|Mis à jour (0)}", Screen.Show());

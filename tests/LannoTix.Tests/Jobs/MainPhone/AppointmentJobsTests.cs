@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using FormsPlatform;
 using LannoTix.Models.Api;
@@ -6,12 +8,14 @@ using LannoTix.Models.Db;
 using LannoTix.Tests.Support;
 using LannoTix.ViewModels;
 using LannoTix.ViewModels.Agenda;
+using LannoTix.Views.Xaml.Agenda;
+using Xamarin.Forms;
 using Xunit;
 
 namespace LannoTix.Tests.Jobs.MainPhone
 {
     /// <summary>
-    /// B1 agenda, B2 week template (orphan: through its view model), B5 book an appointment, B6 appointments to confirm,
+    /// B1 agenda, B2 add to the agenda, B5 book an appointment, B6 appointments to confirm,
     /// B7 latest notifications.
     /// </summary>
     public class AppointmentJobsTests
@@ -78,17 +82,45 @@ namespace LannoTix.Tests.Jobs.MainPhone
         }
 
         [Fact]
-        public async Task AssigningTheWeekTemplateAddsItsFreeSlotsOnTheServer()
+        public async Task APatientAPrivateAppointmentASlotAndAWeekTemplateAreAddedFromTheAgendaAndEachFormCloses()
         {
             await using var server = await MainPhone.SignIn();
-            var monday = DateTime.Today.AddDays(7 - ((int)DateTime.Today.DayOfWeek + 6) % 7);
-            var vm = new AssignWeekViewModel();
-            await vm.Initialize(monday, "ph-martin");
-            vm.SelectedWeek = vm.Weeks[0];
-            vm.Start = monday;
-            vm.End = monday.AddDays(6);
-            Assert.True(await vm.Send());
-            Assert.Contains(monday.ToString("yyyy-MM-dd") + "T09:30", await server.Held("Appointment"));
+            Screen.Tap("Agenda");
+            // Rows are half hours from 7:00 of the day shown, today.
+            Add(4, "Un patient", "Ajouter", () =>
+            {
+                Screen.Tap("Nouveau patient");
+                MainPhone.Vm<NewSlotAddPatientViewModel>().LastName = "Bernard";
+            });
+            Add(8, "Un rdv personnel", "Ajouter", () => MainPhone.Vm<NewSlotAddPatientViewModel>().Subject = "Banque");
+            Add(12, "Une disponibilité", "Ajouter la disponibilité");
+            Add(16, "Une semaine type", "Assigner");
+
+            var held = await server.Held("Appointment");
+            var monday = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
+            Assert.All(new[] { "Bernard", "Banque", DateTime.Today.ToString("yyyy-MM-dd") + "T13:00", monday.AddDays(2).ToString("yyyy-MM-dd") + "T14:00" },
+                x => Assert.Contains(x, held));
         }
+
+        /// <summary>Taps the agenda's row, the choice, fills the form and saves it: the agenda is on top again.</summary>
+        private static void Add(int row, string choice, string save, Action fill = null)
+        {
+            TapRow(row);
+            Screen.Tap(choice);
+            fill?.Invoke();
+            Screen.Tap(save);
+            Assert.StartsWith("== NavigationPageBase > AgendaViewV2", Screen.Show());
+        }
+
+        /// <summary>Taps the agenda's i-th row (a CalendarRow, empty or under a slot) as a finger would.</summary>
+        private static void TapRow(int i)
+        {
+            var row = Rows(MainPhone.Top).ElementAt(i);
+            Device.BeginInvokeOnMainThread(() => ((TapGestureRecognizer)row.GestureRecognizers[0]).SendTapped(row));
+            HeadlessPlatform.RunUntilIdle();
+        }
+
+        private static IEnumerable<CalendarRow> Rows(Element e) =>
+            e.LogicalChildren.SelectMany(Rows).Prepend(e as CalendarRow).Where(x => x != null);
     }
 }

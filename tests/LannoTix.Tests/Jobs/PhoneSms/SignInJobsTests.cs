@@ -1,21 +1,27 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Android.Host;
 using FormsPlatform;
 using LannoTix.AndroidSMS.Activities;
 using LannoTix.Models.Local;
 using LannoTix.Models.Sync;
+using LannoTix.Server;
 using LannoTix.Tests.Support;
 using LannoTix.ViewModels.Account;
+using Microsoft.Extensions.DependencyInjection;
+using Mobile.Core.Helpers;
+using Mobile.Core.Interfaces;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 using Xunit;
 
 namespace LannoTix.Tests.Jobs.PhoneSms
 {
-    /// <summary>A1–A6 on the SMS phone: sign-in, account, new version, permissions, push opt-in, home.</summary>
+    /// <summary>A1–A6 on the SMS phone: sign-in, account, new version, permissions, push opt-in, home, log-out.</summary>
     public class SignInJobsTests
     {
         /// <summary>Signs in, validates the first-run settings and leaves the notifications offer.</summary>
@@ -160,6 +166,50 @@ namespace LannoTix.Tests.Jobs.PhoneSms
             Assert.Contains("HomeView", Screen.Show());
             Assert.True(UserSettings.Current.HasPopNotificationsParameters);
             Assert.NotEqual(int.MaxValue, UserSettings.Current.PushNotificationType);
+        }
+
+        [Fact]
+        public async Task NotificationsAllowedInTheSettingsOpenTheChoiceOnComingBack()
+        {
+            await using var phone = await SmsPhone.StartAsync();
+            Phone.SetPermission("POST_NOTIFICATIONS", false);
+            SmsPhone.SignIn();
+            Screen.Tap("Valider");
+            Screen.Tap("Activer");
+            Phone.SetPermission("POST_NOTIFICATIONS", false);
+            HeadlessPlatform.RunUntilIdle();
+            Assert.Contains("APP_NOTIFICATION_SETTINGS", phone.Device.ToString());
+
+            // Allowed in the settings; back in the app, Android resumes it.
+            Phone.SetPermission("POST_NOTIFICATIONS", true);
+            Device.BeginInvokeOnMainThread(Application.Current.SendResume);
+            HeadlessPlatform.RunUntilIdle();
+
+            Assert.Contains("Nouveau document", Screen.Show());
+        }
+
+        [Fact]
+        public async Task LogOutTakesThePhonesPushTokenOffTheServer()
+        {
+            await using var phone = await SmsPhone.StartAsync();
+            ToHome();
+            await Phone.NewToken("jeton-1");
+            HeadlessPlatform.RunUntilIdle();
+            var tokens = (IDictionary)typeof(Store).GetField("_pushTokens", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(phone.Server.App.Services.GetRequiredService<Store>());
+            Assert.True(tokens.Contains("jeton-1"));
+
+            Screen.Tap("Déconnexion");
+
+            Assert.False(tokens.Contains("jeton-1"));
+        }
+
+        [Fact]
+        public async Task AStartCountsOneLaunch()
+        {
+            await using var phone = await SmsPhone.StartAsync();
+            ToHome();
+
+            Assert.Equal(1, MobileUnity.Resolve<ISettingsAccessor>().ReadInt("launchCount1.0.0"));
         }
 
         [Fact]

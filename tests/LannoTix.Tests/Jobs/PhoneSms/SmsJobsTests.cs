@@ -153,6 +153,19 @@ namespace LannoTix.Tests.Jobs.PhoneSms
         }
 
         [Fact]
+        public async Task HomeVisitsTickedThenUntickedLeaveAutomaticRemindersOn()
+        {
+            await using var phone = await StartWithOnePatient();
+            Screen.Tap("Configurer");
+            Screen.Tap("SMS");
+            Screen.Tap("Activer les rappel SMS automatiques depuis ce téléphone");
+            Screen.Tap("Ne pas envoyer pour les domiciles");
+            Screen.Tap("Ne pas envoyer pour les domiciles");
+
+            Assert.True(UserSettings.Current.IsAutoSmsReminderActivated);
+        }
+
+        [Fact]
         public async Task RefusingTheSmsPermissionTurnsAutomaticRemindersOff()
         {
             await using var phone = await StartWithOnePatient();

@@ -109,6 +109,18 @@ namespace LannoTix.Tests.Jobs.Shared
         }
 
         [Fact]
+        public async Task VideosOfflineSayToConnect()
+        {
+            await using var phone = await SignedIn();
+            Home();
+            CrossConnectivity.Force(false);
+
+            Screen.Tap("Vidéos");
+
+            Assert.Contains("Connectez-vous à internet pour visionner les vidéos.", Screen.Show());
+        }
+
+        [Fact]
         public async Task ContactMessageIsSentAndSupportIsCalled()
         {
             await using var phone = await SignedIn();

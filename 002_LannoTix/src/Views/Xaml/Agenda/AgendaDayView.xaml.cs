@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using LannoTix.Models.Local;
 using LannoTix.ViewModels.Agenda;
+using LannoTix.Views.PagesBase;
 using LannoTix.Views.Xaml.Agenda.Header;
 using LannoTix.Views.Xaml.AppointmentViews;
 using Xamarin.Forms;
@@ -71,7 +72,7 @@ namespace LannoTix.Views.Xaml.Agenda
 
         private async void Calendar_OnRowClicked(object sender, DateTime e)
         {
-            await ParentPage.Navigation.PushAsync(new NewSlotDispatcher(e, ((AgendaViewModel)BindingContext).UserId));
+            await ParentPage.Navigation.PushModalAsync(new NavigationPageBase(new NewSlotDispatcher(e, ((AgendaViewModel)BindingContext).UserId)));
         }
     }
 }
