@@ -352,7 +352,7 @@ namespace FormsPlatform
         /// <summary>The application's own storage folder, under the user's local app data.</summary>
         static string Folder()
         {
-            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create),
                 "FormsPlatform", Assembly.GetEntryAssembly()?.GetName().Name ?? "app");
             Directory.CreateDirectory(folder);
             return folder;
