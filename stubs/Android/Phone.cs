@@ -20,6 +20,8 @@ using Firebase.Messaging;
 using Plugin.Permissions;
 using PluginPermission = Plugin.Permissions.Abstractions.Permission;
 using PluginStatus = Plugin.Permissions.Abstractions.PermissionStatus;
+using EssentialsPermissions = Xamarin.Essentials.Permissions;
+using EssentialsStatus = Xamarin.Essentials.PermissionStatus;
 
 namespace Android.Host
 {
@@ -34,6 +36,15 @@ namespace Android.Host
         private static readonly Dictionary<string, bool> Granted = new Dictionary<string, bool>();
         private static readonly List<PermissionRequest> Asked = new List<PermissionRequest>();
         private static readonly Dictionary<string, PeriodicWorkRequest> Work = new Dictionary<string, PeriodicWorkRequest>();
+
+        /// <summary>The Xamarin.Essentials permissions, by the Android permission each one asks.</summary>
+        private static readonly Dictionary<string, Type> Essentials = new Dictionary<string, Type>
+        {
+            ["android.permission.READ_EXTERNAL_STORAGE"] = typeof(EssentialsPermissions.Photos),
+            ["android.permission.WRITE_EXTERNAL_STORAGE"] = typeof(EssentialsPermissions.StorageWrite),
+            ["android.permission.READ_CONTACTS"] = typeof(EssentialsPermissions.ContactsRead),
+            ["android.permission.WRITE_CONTACTS"] = typeof(EssentialsPermissions.ContactsWrite)
+        };
         private static readonly Dictionary<string, string> SettingValues = new Dictionary<string, string>
         {
             ["global/airplane_mode_on"] = "0",
@@ -57,7 +68,7 @@ namespace Android.Host
 
         public static Activity Foreground { get; private set; }
 
-        /// <summary>The SIM cards inserted (host knob), in slot order.</summary>
+        /// <summary>The SIM cards inserted (SetSims), in slot order.</summary>
         public static List<SubscriptionInfo> Sims { get; } = new List<SubscriptionInfo> { new SubscriptionInfo(1, 0) };
 
         /// <summary>Signal bars, 0 (no service) to 4 (host knob).</summary>
@@ -73,8 +84,8 @@ namespace Android.Host
 
         /// <summary>
         /// Installs the app anew: its code, its manifest (package, version) and its private storage. What the app had
-        /// running (receivers, alarms, queued work, notifications, channels) is gone; the phone's SIMs, settings,
-        /// permission answers and SMS outbox stay.
+        /// running (receivers, alarms, queued work, notifications, channels) is gone; the permission answers and the SIM
+        /// count are those kept in the storage (none and one in a new one); the phone's settings and SMS outbox stay.
         /// </summary>
         public static void Install(Assembly app, string manifestPath, string dataDir)
         {
@@ -94,6 +105,10 @@ namespace Android.Host
             PackageName = (string)manifest.Attribute("package");
             VersionName = (string)manifest.Attribute(android + "versionName");
             DataDir = Directory.CreateDirectory(dataDir).FullName;
+            Load();
+            // The plugins' requests are the phone's permission dialogs.
+            CrossPermissions.Ask = p => Ask(p == PluginPermission.Sms ? "SEND_SMS" : "WRITE_EXTERNAL_STORAGE");
+            EssentialsPermissions.Ask = t => Ask(Essentials.First(e => e.Value == t).Key);
             Application.Context = new Application();
             _alarmClock?.Dispose();
             // Alarms fire on the main thread when their time comes, once the app's UI runs.
@@ -102,6 +117,44 @@ namespace Android.Host
                 if (Xamarin.Forms.Application.Current != null && DueAlarms(false).Count > 0)
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() => _ = FireDueAlarms());
             }, null, 1000, 1000);
+        }
+
+        /// <summary>The phone's record of the app's permission answers and of the SIM count, kept in its storage.</summary>
+        private static string StateFile => Path.Combine(DataDir, "phone-state.txt");
+
+        private static void Load()
+        {
+            var lines = File.Exists(StateFile) ? File.ReadAllLines(StateFile) : new string[0];
+            lock (Asked)
+                Asked.Clear();
+            lock (Granted)
+                Granted.Clear();
+            lock (CrossPermissions.Statuses)
+                CrossPermissions.Statuses.Clear();
+            lock (EssentialsPermissions.Statuses)
+                EssentialsPermissions.Statuses.Clear();
+            SetSims(1);
+            foreach (var pair in lines.Select(l => l.Split('=')))
+            {
+                if (pair[0] == "sims")
+                    SetSims(int.Parse(pair[1]));
+                else
+                    SetPermission(pair[0], pair[1] == "granted");
+            }
+        }
+
+        private static void Save()
+        {
+            lock (Granted)
+                File.WriteAllLines(StateFile, Granted.Select(g => $"{g.Key}={(g.Value ? "granted" : "denied")}").Append("sims=" + Sims.Count));
+        }
+
+        /// <summary>Puts count SIM cards in the phone.</summary>
+        public static void SetSims(int count)
+        {
+            Sims.Clear();
+            Sims.AddRange(Enumerable.Range(0, count).Select(i => new SubscriptionInfo(i + 1, i)));
+            Save();
         }
 
         /// <summary>A folder of the app's storage (files, cache ...).</summary>
@@ -355,8 +408,12 @@ namespace Android.Host
             if (group != null)
                 lock (CrossPermissions.Statuses)
                     CrossPermissions.Statuses[group.Value] = granted ? PluginStatus.Granted : PluginStatus.Denied;
+            if (Essentials.TryGetValue(permission, out var type))
+                lock (EssentialsPermissions.Statuses)
+                    EssentialsPermissions.Statuses[type] = granted ? EssentialsStatus.Granted : EssentialsStatus.Denied;
             lock (Granted)
                 Granted[permission] = granted;
+            Save();
             List<PermissionRequest> answered;
             lock (Asked)
             {
@@ -374,9 +431,19 @@ namespace Android.Host
                 return Asked.SelectMany(r => r.Missing).Distinct().ToArray();
         }
 
-        internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
+        internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode) =>
+            Request(new PermissionRequest { Activity = activity, Permissions = permissions.Select(FullName).ToArray(), RequestCode = requestCode });
+
+        /// <summary>A plugin's request (Plugin.Permissions, Xamarin.Essentials): the same dialog; ends when the user has answered.</summary>
+        private static Task Ask(string permission)
         {
-            var request = new PermissionRequest { Activity = activity, Permissions = permissions.Select(FullName).ToArray(), RequestCode = requestCode };
+            var request = new PermissionRequest { Permissions = new[] { FullName(permission) } };
+            Request(request);
+            return request.Answered.Task;
+        }
+
+        private static void Request(PermissionRequest request)
+        {
             request.Missing.UnionWith(request.Permissions.Where(p => !IsGranted(p)));
             if (request.Missing.Count == 0)
             {
@@ -391,7 +458,9 @@ namespace Android.Host
         private static void Answer(PermissionRequest request)
         {
             var results = request.Permissions.Select(p => IsGranted(p) ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied).ToArray();
-            Run(() => request.Activity.OnRequestPermissionsResult(request.RequestCode, request.Permissions, results));
+            if (request.Activity != null)
+                Run(() => request.Activity.OnRequestPermissionsResult(request.RequestCode, request.Permissions, results));
+            request.Answered.TrySetResult(true);
         }
 
         internal static string Setting(string table, string name)
@@ -420,7 +489,11 @@ namespace Android.Host
                 Work[name] = request;
             }
             Out.WriteLine($"[work] {name} queued: {request.Worker.Name} every {request.Interval} {request.Unit}");
+            RunFirstPeriod(name, request);
         }
+
+        /// <summary>WorkManager runs a periodic work's first period as soon as it is queued.</summary>
+        private static async void RunFirstPeriod(string name, PeriodicWorkRequest request) => await RunWork(name, request);
 
         public static IEnumerable<string> QueuedWork()
         {
@@ -435,11 +508,15 @@ namespace Android.Host
             lock (Work)
                 queued = Work.ToArray();
             foreach (var work in queued)
-            {
-                var worker = (Worker)Activator.CreateInstance(work.Value.Worker, Application.Context, new WorkerParameters());
-                var result = await Task.Run(() => worker.DoWork());
-                Out.WriteLine($"[work] {work.Key}: {result}");
-            }
+                await RunWork(work.Key, work.Value);
+        }
+
+        /// <summary>Runs one period of the work on a background thread.</summary>
+        private static async Task RunWork(string name, PeriodicWorkRequest request)
+        {
+            var worker = (Worker)Activator.CreateInstance(request.Worker, Application.Context, new WorkerParameters());
+            var result = await Task.Run(() => worker.DoWork());
+            Out.WriteLine($"[work] {name}: {result}");
         }
 
         /// <summary>Firebase hands the app a new registration token.</summary>
@@ -512,6 +589,7 @@ namespace Android.Host
             public string[] Permissions;
             public int RequestCode;
             public readonly HashSet<string> Missing = new HashSet<string>();
+            public readonly TaskCompletionSource<bool> Answered = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
         }
     }
 

@@ -1,6 +1,6 @@
-// Stand-in for the phone: installs the SMS app on the Android stand-in, launches MainActivity as the launcher does,
-// then reads commands, one a line, from stdin or from the script file given: the screen's commands (as the desktop
-// host) and the device's events.
+// Stand-in for the phone: installs the SMS app on the Android stand-in, launches MainActivity as the launcher does
+// (or, with --boot, starts as after a restart: BOOT_COMPLETED to the app, no activity), then reads commands, one a
+// line, from stdin or from the script file given: the screen's commands (as the desktop host) and the device's events.
 using System;
 using System.Globalization;
 using System.IO;
@@ -17,8 +17,9 @@ namespace AndroidHost
     public static class Program
     {
         /// <summary>
-        /// AndroidHost [--data FOLDER] [ACTIVITY] [SCRIPT]: ACTIVITY is the assembly-qualified name of the activity to launch
-        /// (default: the SMS app's); FOLDER is the app's storage (kept between runs).
+        /// AndroidHost [--data FOLDER] [--boot] [ACTIVITY] [SCRIPT]: ACTIVITY is the assembly-qualified name of the activity to
+        /// launch (default: the SMS app's); FOLDER is the app's storage (kept between runs); --boot launches nothing and
+        /// delivers BOOT_COMPLETED, as a phone that has just started.
         /// </summary>
         public static void Main(string[] args)
         {
@@ -29,7 +30,14 @@ namespace AndroidHost
             var app = activity.Assembly == typeof(MainActivity).Assembly ? "" : activity.Assembly.GetName().Name;
             var data = args.SkipWhile(a => a != "--data").Skip(1).FirstOrDefault() ?? Path.Combine(Path.GetTempPath(), app == "" ? "lannotix-android" : app);
             Phone.Install(activity.Assembly, Path.Combine(AppContext.BaseDirectory, app, "AndroidManifest.xml"), data);
-            Phone.Launch(activity);
+            if (args.Contains("--boot"))
+            {
+                // The phone's main thread, where the app's process takes the broadcast once the loop runs.
+                HeadlessPlatform.Init(Xamarin.Forms.Device.Android);
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Phone.Boot());
+            }
+            else
+                Phone.Launch(activity);
             var loop = new CommandLoop(Console.Out);
             AddDeviceCommands(loop);
             using (var input = script != null ? File.OpenText(script) : Console.In)
@@ -71,11 +79,7 @@ namespace AndroidHost
             loop.Add("grant", "grant [PERMISSION]   grants a permission (e.g. SEND_SMS, READ_PHONE_STATE, POST_NOTIFICATIONS, battery), or all those asked",
                 a => Answer(a, true));
             loop.Add("deny", "deny [PERMISSION]    denies a permission, or all those asked", a => Answer(a, false));
-            loop.Add("sims", "sims N               puts N SIM cards in the phone", a => Run(() =>
-            {
-                Phone.Sims.Clear();
-                Phone.Sims.AddRange(Enumerable.Range(0, int.Parse(Arg(a, 0))).Select(i => new SubscriptionInfo(i + 1, i)));
-            }));
+            loop.Add("sims", "sims N               puts N SIM cards in the phone", a => Run(() => Phone.SetSims(int.Parse(Arg(a, 0)))));
             loop.Add("signal", "signal N             signal bars, 0 (no service) to 4", a => Run(() => Phone.SignalLevel = int.Parse(Arg(a, 0))));
             loop.Add("airplane", "airplane on|off      airplane mode", a => Run(() => Phone.SetSetting("global", "airplane_mode_on", Arg(a, 0) == "on" ? "1" : "0")));
             loop.Add("network", "network on|off|auto  the phone's network (auto: on while the server answers)",

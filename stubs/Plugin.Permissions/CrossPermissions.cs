@@ -1,5 +1,5 @@
 // Stand-in for Plugin.Permissions (CrossPermissions, BasePermission, SmsPermission): the device keeps
-// a status per permission and the host decides what a request gets.
+// a status per permission and asks the user what a request gets.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -13,7 +13,13 @@ namespace Plugin.Permissions
 
         public static IPermissions Current { get; } = new HostPermissions();
 
-        /// <summary>Host knob: the answer to a request (LANNOTIX_PERMISSIONS=denied refuses, otherwise granted).</summary>
+        /// <summary>
+        /// Host knob: the device's dialog for a permission, which ends when the user has answered it (the Android
+        /// stand-in sets it). Without one, a request gets Answer at once.
+        /// </summary>
+        public static Func<Permission, Task> Ask { get; set; }
+
+        /// <summary>Host knob: the answer to a request where no device asks (LANNOTIX_PERMISSIONS=denied refuses, otherwise granted).</summary>
         public static PermissionStatus Answer { get; set; } = Mode == "denied" ? PermissionStatus.Denied : PermissionStatus.Granted;
 
         /// <summary>
@@ -64,17 +70,17 @@ namespace Plugin.Permissions
         public Task<PermissionStatus> RequestPermissionAsync<T>() where T : BasePermission, new()
         {
             var permission = new T().Permission;
-            return Task.FromResult(Request(permission));
+            return Request(permission);
         }
 
-        public Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions)
+        public async Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions)
         {
             var results = new Dictionary<Permission, PermissionStatus>();
             foreach (var permission in permissions)
             {
-                results[permission] = Request(permission);
+                results[permission] = await Request(permission);
             }
-            return Task.FromResult(results);
+            return results;
         }
 
         /// <summary>As on Android: true once the user has refused the permission.</summary>
@@ -94,12 +100,17 @@ namespace Plugin.Permissions
             return true;
         }
 
-        private static PermissionStatus Request(Permission permission)
+        private static async Task<PermissionStatus> Request(Permission permission)
         {
             var status = CrossPermissions.StatusOf(permission);
             if (status == PermissionStatus.Granted)
             {
                 return status;
+            }
+            if (CrossPermissions.Ask != null)
+            {
+                await CrossPermissions.Ask(permission);
+                return CrossPermissions.StatusOf(permission);
             }
             status = CrossPermissions.Answer;
             lock (CrossPermissions.Statuses)

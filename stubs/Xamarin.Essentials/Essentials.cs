@@ -1,6 +1,6 @@
 // Stand-in for the Xamarin.Essentials members the code uses (the served 1.8.1 throws off a device):
 // each call is handed to the host: a picked photo is the file the host names, a browser open and the
-// screen state are printed, permissions are answered as the host sets them.
+// screen state are printed, permissions are asked of the user by the device.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +10,7 @@ namespace Xamarin.Essentials
 {
     public static class MediaPicker
     {
-        /// <summary>Host knob: the file the next pick or capture returns (start value LANNOTIX_PICK_FILE); null cancels.</summary>
+        /// <summary>Host knob: the file each pick or capture returns (start value LANNOTIX_PICK_FILE); null cancels.</summary>
         public static string NextFile { get; set; } = Environment.GetEnvironmentVariable("LANNOTIX_PICK_FILE");
 
         public static Task<FileResult> PickPhotoAsync() => Take("photo picker");
@@ -20,7 +20,6 @@ namespace Xamarin.Essentials
         private static Task<FileResult> Take(string what)
         {
             var path = NextFile;
-            NextFile = null;
             Console.WriteLine($"[device] {what}: {path ?? "cancelled"}");
             return Task.FromResult(path == null ? null : new FileResult(path));
         }
@@ -92,7 +91,13 @@ namespace Xamarin.Essentials
     {
         private static readonly string Mode = Environment.GetEnvironmentVariable("LANNOTIX_PERMISSIONS");
 
-        /// <summary>Host knob: the answer to a request (LANNOTIX_PERMISSIONS=denied refuses, otherwise granted).</summary>
+        /// <summary>
+        /// Host knob: the device's dialog for a permission (by type), which ends when the user has answered it (the
+        /// Android stand-in sets it). Without one, a request gets Answer at once.
+        /// </summary>
+        public static Func<Type, Task> Ask { get; set; }
+
+        /// <summary>Host knob: the answer to a request where no device asks (LANNOTIX_PERMISSIONS=denied refuses, otherwise granted).</summary>
         public static PermissionStatus Answer { get; set; } = Mode == "denied" ? PermissionStatus.Denied : PermissionStatus.Granted;
 
         /// <summary>
@@ -106,9 +111,14 @@ namespace Xamarin.Essentials
             return Task.FromResult(StatusOf(typeof(T)));
         }
 
-        public static Task<PermissionStatus> RequestAsync<T>() where T : BasePermission, new()
+        public static async Task<PermissionStatus> RequestAsync<T>() where T : BasePermission, new()
         {
             var status = StatusOf(typeof(T));
+            if (status != PermissionStatus.Granted && Ask != null)
+            {
+                await Ask(typeof(T));
+                return StatusOf(typeof(T));
+            }
             if (status != PermissionStatus.Granted)
             {
                 status = Answer;
@@ -118,7 +128,7 @@ namespace Xamarin.Essentials
                 }
                 Console.WriteLine($"[device] permission {typeof(T).Name}: {status}");
             }
-            return Task.FromResult(status);
+            return status;
         }
 
         private static PermissionStatus StatusOf(Type permission)

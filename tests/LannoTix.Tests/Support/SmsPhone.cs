@@ -29,10 +29,6 @@ namespace LannoTix.Tests.Support
         {
             var phone = new SmsPhone { Server = await TestServer.StartAsync() };
             Reset();
-            lock (CrossPermissions.Statuses)
-                CrossPermissions.Statuses.Clear();
-            foreach (var permission in new[] { "SEND_SMS", "READ_PHONE_STATE", "POST_NOTIFICATIONS" })
-                Phone.SetPermission(permission, granted);
             Phone.Outbox.Clear();
             Phone.Out = phone.Device;
             var data = Directory.CreateTempSubdirectory().FullName;
@@ -40,6 +36,8 @@ namespace LannoTix.Tests.Support
             var text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml"));
             File.WriteAllText(manifest, version == null ? text : text.Replace("versionName=\"1.0.0\"", $"versionName=\"{version}\""));
             Phone.Install(typeof(MainActivity).Assembly, manifest, data);
+            foreach (var permission in new[] { "SEND_SMS", "READ_PHONE_STATE", "POST_NOTIFICATIONS" })
+                Phone.SetPermission(permission, granted);
             Phone.Launch(typeof(MainActivity));
             HeadlessPlatform.RunUntilIdle();
             return phone;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using Android.Host;
 using FormsPlatform;
 using LannoTix.Interfaces;
 using LannoTix.Models.Local;
@@ -26,6 +27,7 @@ namespace LannoTix.Tests.Jobs.MainPhone
             Assert.Contains("Bilan initial", Screen.Show());
 
             Screen.Tap("Tout télécharger");
+            Phone.SetPermission("WRITE_EXTERNAL_STORAGE", true);
             HeadlessPlatform.Wait(TimeSpan.FromSeconds(1));
             var download = Assert.Single(MobileUnity.Resolve<IDownloadService>().ProgressList());
             Assert.Equal(DownloadStatus.Successful, download.DownloadStatus);
@@ -97,6 +99,7 @@ namespace LannoTix.Tests.Jobs.MainPhone
             var file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "ordonnance.pdf");
             File.WriteAllText(file, "%PDF-1.4 ordonnance");
             MediaPicker.NextFile = file;
+            Phone.SetPermission("READ_EXTERNAL_STORAGE", true);
         }
     }
 }

@@ -65,6 +65,8 @@ namespace LannoTix.Tests.Jobs.MainPhone
             MainPhone.SignIn(server, toHome: false);
             Screen.Tap("ContactMenuItem");
             Screen.Pick("Aucune", "Manuelle");
+            Phone.SetPermission("WRITE_CONTACTS", true);
+            Phone.SetPermission("READ_CONTACTS", true);
             Screen.Tap("Ajouter/Mettre à jour les contacts");
             Assert.Contains(Contacts.List(), c => c.StartsWith("Léa Dupont: 06"));
 

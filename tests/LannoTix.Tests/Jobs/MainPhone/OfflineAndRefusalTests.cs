@@ -1,10 +1,10 @@
 using System;
 using System.Threading.Tasks;
+using Android.Host;
 using FormsPlatform;
 using LannoTix.ViewModels;
 using LannoTix.ViewModels.Agenda;
 using Plugin.Connectivity;
-using Xamarin.Essentials;
 using Xunit;
 
 namespace LannoTix.Tests.Jobs.MainPhone
@@ -61,18 +61,11 @@ namespace LannoTix.Tests.Jobs.MainPhone
             await using var server = await MainPhone.SignIn(toHome: false);
             Screen.Tap("ContactMenuItem");
             Screen.Pick("Aucune", "Manuelle");
-            Permissions.Statuses.Clear();
-            Permissions.Answer = PermissionStatus.Denied;
-            try
-            {
-                Screen.Tap("Ajouter/Mettre à jour les contacts");
-                Assert.Contains("Alert: Autorisation requise", Screen.Show());
-                Screen.Answer("Fermer");
-            }
-            finally
-            {
-                Permissions.Answer = PermissionStatus.Granted;
-            }
+            Screen.Tap("Ajouter/Mettre à jour les contacts");
+            Phone.SetPermission("WRITE_CONTACTS", false);
+            HeadlessPlatform.RunUntilIdle();
+            Assert.Contains("Alert: Autorisation requise", Screen.Show());
+            Screen.Answer("Fermer");
         }
     }
 }

@@ -122,6 +122,13 @@ namespace LannoTix.Tests.Jobs.PhoneSms
         {
             await using var phone = await SmsPhone.StartAsync(version: "0.9.0");
             SmsPhone.SignIn();
+            // The work queued at sign-in may check the day's version first (its notification): the home's tile then shows it.
+            if (!Screen.Show().Contains("NewVersionView"))
+            {
+                Screen.Tap("Valider");
+                Screen.Tap("Retour");
+                Screen.Tap("Mettre à jour");
+            }
             Assert.Contains("Version : 1.0.0", Screen.Show());
 
             Screen.Tap("Mettre à jour maintenant");
@@ -140,6 +147,7 @@ namespace LannoTix.Tests.Jobs.PhoneSms
             Phone.SetPermission("READ_PHONE_STATE", true);
             HeadlessPlatform.Wait(TimeSpan.FromSeconds(1));
             Screen.Tap("Vérifier");
+            Phone.SetPermission("SEND_SMS", true);
             HeadlessPlatform.Wait(TimeSpan.FromSeconds(1));
             Assert.DoesNotContain("Refusé", Screen.Show());
 

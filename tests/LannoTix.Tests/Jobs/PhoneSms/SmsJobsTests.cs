@@ -5,8 +5,6 @@ using FormsPlatform;
 using LannoTix.Models.Local;
 using LannoTix.Tests.Support;
 using Plugin.Connectivity;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using Xunit;
 
 namespace LannoTix.Tests.Jobs.PhoneSms
@@ -157,11 +155,12 @@ namespace LannoTix.Tests.Jobs.PhoneSms
         {
             await using var phone = await StartWithOnePatient();
             Phone.SetPermission("SEND_SMS", false);
-            CrossPermissions.Answer = PermissionStatus.Denied;
             Screen.Tap("Configurer");
             Screen.Tap("SMS");
             Screen.Tap("Activer les rappel SMS automatiques depuis ce téléphone");
             Screen.Answer("OK");
+            Phone.SetPermission("SEND_SMS", false);
+            HeadlessPlatform.RunUntilIdle();
             Assert.Contains("Vous devez autoriser l'application à envoyer des SMS.", Screen.Show());
             Screen.Answer("Ok");
 

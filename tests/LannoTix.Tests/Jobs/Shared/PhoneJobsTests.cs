@@ -33,7 +33,6 @@ namespace LannoTix.Tests.Jobs.Shared
                 await phone.Server.Api(HttpMethod.Post, "api/NewSlot", model);
             }
             SmsPhone.SignIn();
-            await Phone.RunQueuedWork();
             HeadlessPlatform.RunUntilIdle();
             return phone;
         }
