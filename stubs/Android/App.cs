@@ -26,6 +26,14 @@ namespace Android.App
         {
         }
 
+        protected virtual void OnStop()
+        {
+        }
+
+        protected virtual void OnRestart()
+        {
+        }
+
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
         }
@@ -36,6 +44,16 @@ namespace Android.App
         internal void Start(Bundle savedInstanceState)
         {
             OnCreate(savedInstanceState);
+            OnStart();
+            OnResume();
+        }
+
+        /// <summary>Another app's screen covers the activity, then the user comes back to it.</summary>
+        internal void Stop() => OnStop();
+
+        internal void Restart()
+        {
+            OnRestart();
             OnStart();
             OnResume();
         }

@@ -21,6 +21,11 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>Shows the application and starts it.</summary>
         protected void LoadApplication(Application application) => HeadlessPlatform.LoadApplication(application);
+
+        /// <summary>The application sleeps while the activity is hidden, and resumes when it shows again.</summary>
+        protected override void OnStop() => Application.Current?.SendSleep();
+
+        protected override void OnRestart() => Application.Current?.SendResume();
     }
 
     public class ElementChangedEventArgs<TElement> : System.EventArgs where TElement : Element

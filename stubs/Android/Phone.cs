@@ -172,6 +172,7 @@ namespace Android.Host
         {
             var activity = (Activity)Activator.CreateInstance(activityType);
             Foreground = activity;
+            _covering = null;
             activity.Start(null);
             return activity;
         }
@@ -369,7 +370,28 @@ namespace Android.Host
             if (intent.Action == Android.Provider.Settings.ActionRequestIgnoreBatteryOptimizations && !IgnoresBatteryOptimizations)
                 Out.WriteLine($"[system] Let {PackageName} run in the background? (grant battery / deny battery)");
             else
+            {
                 Out.WriteLine($"[activity] {intent}");
+                if (_covering == null && Foreground != null)
+                {
+                    _covering = intent;
+                    Foreground.Stop();
+                }
+            }
+        }
+
+        /// <summary>Another app's screen that an intent opened over the app's activity, until the back button.</summary>
+        private static Intent _covering;
+
+        /// <summary>The back button on another app's screen: the app's activity shows again. False when none covers it.</summary>
+        public static bool Back()
+        {
+            if (_covering == null)
+                return false;
+            Out.WriteLine($"[activity] back from {_covering.Action} to {PackageName}");
+            _covering = null;
+            Foreground.Restart();
+            return true;
         }
 
         #endregion

@@ -46,6 +46,12 @@ namespace AndroidHost
 
         private static void AddDeviceCommands(CommandLoop loop)
         {
+            loop.Add("back", "back                 the back button (on another app's screen, such as the settings: back to the app)",
+                a => Run(() =>
+                {
+                    if (!Phone.Back())
+                        Screen.Back();
+                }));
             loop.Add("boot", "boot                 the phone has started: BOOT_COMPLETED", a => Phone.Boot());
             loop.Add("alarms", "alarms               fires the alarms due, lists the others", async a =>
             {

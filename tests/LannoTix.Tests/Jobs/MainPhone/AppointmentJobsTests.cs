@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using FormsPlatform;
 using LannoTix.Models.Api;
@@ -8,8 +6,6 @@ using LannoTix.Models.Db;
 using LannoTix.Tests.Support;
 using LannoTix.ViewModels;
 using LannoTix.ViewModels.Agenda;
-using LannoTix.Views.Xaml.Agenda;
-using Xamarin.Forms;
 using Xunit;
 
 namespace LannoTix.Tests.Jobs.MainPhone
@@ -105,22 +101,11 @@ namespace LannoTix.Tests.Jobs.MainPhone
         /// <summary>Taps the agenda's row, the choice, fills the form and saves it: the agenda is on top again.</summary>
         private static void Add(int row, string choice, string save, Action fill = null)
         {
-            TapRow(row);
+            Screen.Tap($"CalendarRow[{row}]");
             Screen.Tap(choice);
             fill?.Invoke();
             Screen.Tap(save);
             Assert.StartsWith("== NavigationPageBase > AgendaViewV2", Screen.Show());
         }
-
-        /// <summary>Taps the agenda's i-th row (a CalendarRow, empty or under a slot) as a finger would.</summary>
-        private static void TapRow(int i)
-        {
-            var row = Rows(MainPhone.Top).ElementAt(i);
-            Device.BeginInvokeOnMainThread(() => ((TapGestureRecognizer)row.GestureRecognizers[0]).SendTapped(row));
-            HeadlessPlatform.RunUntilIdle();
-        }
-
-        private static IEnumerable<CalendarRow> Rows(Element e) =>
-            e.LogicalChildren.SelectMany(Rows).Prepend(e as CalendarRow).Where(x => x != null);
     }
 }

@@ -188,9 +188,9 @@ namespace LannoTix.Tests.Jobs.PhoneSms
             HeadlessPlatform.RunUntilIdle();
             Assert.Contains("APP_NOTIFICATION_SETTINGS", phone.Device.ToString());
 
-            // Allowed in the settings; back in the app, Android resumes it.
+            // Allowed in the settings, then the back button to the app.
             Phone.SetPermission("POST_NOTIFICATIONS", true);
-            Device.BeginInvokeOnMainThread(Application.Current.SendResume);
+            Device.BeginInvokeOnMainThread(() => Phone.Back());
             HeadlessPlatform.RunUntilIdle();
 
             Assert.Contains("Nouveau document", Screen.Show());
