@@ -185,7 +185,7 @@ namespace FormsPlatform
         }
 
         /// <summary>x:Names from the XAML name scopes met on the way; the outer scope (the page's) names first. Date and time
-        /// pickers, entries and editors with no name go by their place among all those of the page, list rows included: date[0],
+        /// pickers, entries and editors with no name of their own go by their place among all those of the page, list rows included: date[0],
         /// time[1], entry[2], editor[0]…; so do views with a tap gesture and no text on them, by their type: CalendarRow[3].</summary>
         static Dictionary<object, string> Names(IEnumerable<Element> elements, IEnumerable<Element> all)
         {
@@ -193,9 +193,12 @@ namespace FormsPlatform
             foreach (var scope in elements.Select(e => NameScope.GetNameScope(e)).OfType<NameScope>().Distinct())
                 foreach (var pair in (Dictionary<object, string>)ScopeNames.GetValue(scope))
                     names.TryAdd(pair.Key, pair.Value);
+            // A name that several fields share (each copy of a control has its own scope) names none of them.
+            var shared = names.GroupBy(p => p.Value).Where(g => g.Count() > 1).SelectMany(g => g.Select(p => p.Key)).ToHashSet();
             foreach (var kind in all.Where(e => Kind(e) != null).GroupBy(Kind))
                 foreach (var (field, i) in kind.Select((p, i) => (p, i)).Where(p => string.IsNullOrEmpty(p.p.AutomationId)))
-                    names.TryAdd(field, $"{kind.Key}[{i}]");
+                    if (!names.ContainsKey(field) || shared.Contains(field))
+                        names[field] = $"{kind.Key}[{i}]";
             foreach (var kind in all.Where(e => e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()).GroupBy(e => e.GetType().Name))
                 foreach (var (view, i) in kind.Select((v, i) => (v, i)).Where(v => string.IsNullOrEmpty(v.v.AutomationId) && Walk(v.v, true).All(x => Text(x) == "")))
                     names.TryAdd(view, $"{kind.Key}[{i}]");
