@@ -113,6 +113,7 @@ namespace Android.Host
             // The plugins' requests are the phone's permission dialogs.
             CrossPermissions.Ask = p => Ask(p == PluginPermission.Sms ? "SEND_SMS" : "WRITE_EXTERNAL_STORAGE");
             EssentialsPermissions.Ask = t => Ask(Essentials.First(e => e.Value == t).Key);
+            FormsPlatform.HeadlessPlatform.DeviceDialog = () => AskedPermissions().Length > 0;
             Application.Context = new Application();
             _alarmClock?.Dispose();
             // Alarms fire on the main thread when their time comes, once the app's UI runs.

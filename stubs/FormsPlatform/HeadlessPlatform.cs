@@ -36,6 +36,9 @@ namespace FormsPlatform
         /// <summary>Errors and platform events (opened links, quit) shown once under the next screen.</summary>
         internal static readonly ConcurrentQueue<string> Notices = new ConcurrentQueue<string>();
 
+        /// <summary>Whether the device shows a dialog of its own (a permission request) that waits for the user.</summary>
+        public static Func<bool> DeviceDialog { get; set; }
+
         /// <summary>How long RunUntilIdle waits at most for work in progress.</summary>
         public static TimeSpan IdleTimeout { get; set; } = TimeSpan.FromSeconds(30);
 
@@ -134,7 +137,7 @@ namespace FormsPlatform
                     {
                         var working = Context.Operations > 0 || busy?.Invoke() == true;
                         var settled = quiet.ElapsedMilliseconds >= (Dialogs.Count > 0 ? 100 : 150);
-                        if (settled && (Dialogs.Count > 0 || (!working && _httpRequests == 0 && ThreadPool.PendingWorkItemCount == 0)))
+                        if (settled && (Dialogs.Count > 0 || DeviceDialog?.Invoke() == true || (!working && _httpRequests == 0 && ThreadPool.PendingWorkItemCount == 0)))
                             break;
                         if (_httpRequests == 0 && quiet.Elapsed >= TimeSpan.FromSeconds(5))
                             break;
