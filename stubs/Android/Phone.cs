@@ -141,13 +141,13 @@ namespace Android.Host
                 CrossPermissions.Statuses.Clear();
             lock (EssentialsPermissions.Statuses)
                 EssentialsPermissions.Statuses.Clear();
-            SetSims(1);
+            SetSims(1, false);
             foreach (var pair in lines.Select(l => l.Split('=')))
             {
                 if (pair[0] == "sims")
-                    SetSims(int.Parse(pair[1]));
+                    SetSims(int.Parse(pair[1]), false);
                 else
-                    SetPermission(pair[0], pair[1] == "granted");
+                    SetPermission(pair[0], pair[1] == "granted", false);
             }
         }
 
@@ -157,12 +157,13 @@ namespace Android.Host
                 File.WriteAllLines(StateFile, Granted.Select(g => $"{g.Key}={(g.Value ? "granted" : "denied")}").Append("sims=" + Sims.Count));
         }
 
-        /// <summary>Puts count SIM cards in the phone.</summary>
-        public static void SetSims(int count)
+        /// <summary>Puts count SIM cards in the phone (kept in the storage, unless it is being read).</summary>
+        public static void SetSims(int count, bool save = true)
         {
             Sims.Clear();
             Sims.AddRange(Enumerable.Range(0, count).Select(i => new SubscriptionInfo(i + 1, i)));
-            Save();
+            if (save)
+                Save();
         }
 
         /// <summary>A folder of the app's storage (files, cache ...).</summary>
@@ -430,8 +431,9 @@ namespace Android.Host
                 return Granted.TryGetValue(permission, out var granted) ? granted : Environment.GetEnvironmentVariable("LANNOTIX_PERMISSIONS") == "granted";
         }
 
-        /// <summary>The user's answer for a permission: kept, and given to the requests waiting for it.</summary>
-        public static void SetPermission(string permission, bool granted)
+        /// <summary>The user's answer for a permission: kept (unless the storage is being read), and given to the requests
+        /// waiting for it.</summary>
+        public static void SetPermission(string permission, bool granted, bool save = true)
         {
             permission = FullName(permission);
             var group = PluginGroup(permission);
@@ -443,7 +445,8 @@ namespace Android.Host
                     EssentialsPermissions.Statuses[type] = granted ? EssentialsStatus.Granted : EssentialsStatus.Denied;
             lock (Granted)
                 Granted[permission] = granted;
-            Save();
+            if (save)
+                Save();
             List<PermissionRequest> answered;
             lock (Asked)
             {

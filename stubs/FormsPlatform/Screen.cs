@@ -49,7 +49,8 @@ namespace FormsPlatform
         public static void Tap(string target) => Do(() =>
         {
             var row = Regex.Match(target, @"^(.*)\[(\d+)\]$");
-            if (row.Success && Find(target, CanTap, true) == null)
+            var named = row.Success ? Find(target, CanTap, true) : null;
+            if (row.Success && named == null)
             {
                 var list = (ListView)Find(row.Groups[1].Value == "" ? null : row.Groups[1].Value, e => e is ListView);
                 var rows = Rows(list).Where(r => !r.Header).ToList();
@@ -59,7 +60,7 @@ namespace FormsPlatform
                 TapRow(list, rows[index].Cell);
                 return;
             }
-            var e = Find(target, CanTap);
+            var e = named ?? Find(target, CanTap);
             TapElement(e, target);
             TapLocated(e);
         });
