@@ -31,30 +31,37 @@ namespace LannoTix.Droid
             base.OnCreate(bundle);
             CrossCurrentActivity.Current.Init(this, bundle);
 
-            var versionName = PackageManager.GetPackageInfo(PackageName, 0).VersionName;
-            AndroidDeviceApi.SetAppId(PackageName, PackageManager, versionName);
+            RegisterServices();
+
+            Xamarin.Essentials.Platform.Init(this, bundle);
+            Forms.Init(this, bundle);
+            LoadApplication(new App());
+        }
+
+        /// <summary>Fills the container; also reached from the messaging service when it starts before the activity.</summary>
+        internal static void RegisterServices()
+        {
+            var context = Android.App.Application.Context;
+            var versionName = context.PackageManager.GetPackageInfo(context.PackageName, 0).VersionName;
+            AndroidDeviceApi.SetAppId(context.PackageName, context.PackageManager, versionName);
             MobileUnity.RegisterInstance<IAppInfo>(new AppConfig
             {
                 AppType = AppType.PhysicianAndroid,
                 VersionName = versionName,
                 DeviceModel = Build.Model,
-                DeviceUserName = Android.Provider.Settings.Global.GetString(ContentResolver, "device_name"),
+                DeviceUserName = Android.Provider.Settings.Global.GetString(context.ContentResolver, "device_name"),
                 OsVersion = Build.VERSION.Release,
                 Manufacturer = Build.Manufacturer
             });
             App.RegisterServices();
 
             MobileUnity.RegisterInstance<IDeviceSmsService>(new DeviceSmsServiceImplementation());
-            MobileUnity.RegisterInstance<IFileService>(new FileService(this, () => CrossCurrentActivity.Current.Activity));
+            MobileUnity.RegisterInstance<IFileService>(new FileService(context, () => CrossCurrentActivity.Current.Activity));
             MobileUnity.RegisterType<IDeviceApi, AndroidDeviceApi>();
             MobileUnity.RegisterType<ISettingsAccessor, SettingsAccessor>();
             MobileUnity.RegisterInstance<IDownloadService>(new DownloadService());
             MobileUnity.RegisterType<IPhoneBookApi, PhoneBookApi>();
             App.RegisterServicesAfterLocals();
-
-            Xamarin.Essentials.Platform.Init(this, bundle);
-            Forms.Init(this, bundle);
-            LoadApplication(new App());
         }
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)

@@ -22,7 +22,7 @@ namespace FormsPlatform
             Add("tap", "tap TARGET           taps an element (x:Name, AutomationId, text or icon name; unnamed ones by type: CalendarRow[3]) or a list row: [2], list[2]", a => Input(() => Screen.Tap(Arg(a, 0))));
             Add("type", "type TARGET TEXT     types into an entry or editor (unnamed ones: entry[0], editor[1])", a => Input(() => Screen.Type(Arg(a, 0), string.Join(" ", a.Skip(1)))));
             Add("pick", "pick TARGET ITEM     picks a picker item (text or index), a date or a time (unnamed ones: date[0], time[1])", a => Input(() => Screen.Pick(Arg(a, 0), string.Join(" ", a.Skip(1)))));
-            Add("pull", "pull [TARGET]        pulls the pull-to-refresh layout on the screen (or the one named): it refreshes", a => Input(() => Screen.Pull(a.FirstOrDefault())));
+            Add("pull", "pull [TARGET]        pulls the pull-to-refresh layout or list on the screen (or the one named): it refreshes", a => Input(() => Screen.Pull(a.FirstOrDefault())));
             Add("answer", "answer BUTTON        answers the alert or action sheet", a => Input(() => Screen.Answer(string.Join(" ", a))));
             Add("back", "back                 the back button", a => Input(Screen.Back));
             Add("wait", "wait [SECONDS]       lets time pass (timers, background work), 1 s by default",

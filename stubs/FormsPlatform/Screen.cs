@@ -65,11 +65,14 @@ namespace FormsPlatform
             TapLocated(e);
         });
 
-        /// <summary>Pulls a pull-to-refresh layout down as a finger does, so that it refreshes.</summary>
+        /// <summary>Pulls a pull-to-refresh layout, or a list that takes the pull, down as a finger does, so that it refreshes.</summary>
         public static void Pull(string target) => Do(() =>
         {
-            var layout = Find(target, e => e.GetType().GetMethod("Pull", System.Type.EmptyTypes) != null);
-            ((Action)Delegate.CreateDelegate(typeof(Action), layout, "Pull"))();
+            var layout = Find(target, e => e.GetType().GetMethod("Pull", System.Type.EmptyTypes) != null || e is ListView l && l.IsPullToRefreshEnabled);
+            if (layout is IListViewController list)
+                list.SendRefreshing();
+            else
+                ((Action)Delegate.CreateDelegate(typeof(Action), layout, "Pull"))();
         });
 
         /// <summary>Types into an entry, editor or search bar (found by name, text or placeholder).</summary>

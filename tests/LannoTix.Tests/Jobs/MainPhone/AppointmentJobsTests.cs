@@ -1,18 +1,26 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
+using Android.Host;
 using FormsPlatform;
 using LannoTix.Models.Api;
 using LannoTix.Models.Db;
+using LannoTix.Models.Enums;
+using LannoTix.Server;
 using LannoTix.Tests.Support;
 using LannoTix.ViewModels;
 using LannoTix.ViewModels.Agenda;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace LannoTix.Tests.Jobs.MainPhone
 {
     /// <summary>
     /// B1 agenda, B2 add to the agenda, B5 book an appointment, B6 appointments to confirm,
-    /// B7 latest notifications.
+    /// B7 latest notifications and push messages.
     /// </summary>
     public class AppointmentJobsTests
     {
@@ -56,6 +64,29 @@ namespace LannoTix.Tests.Jobs.MainPhone
             await using var server = await WithAppointmentsToConfirm(1);
             Screen.Tap("Notifications");
             Assert.Contains("Vous avez ajouté un rendez-vous (non confirmé) avec Dupont", Screen.Show());
+        }
+
+        [Fact]
+        public async Task ANewPushTokenReplacesTheLastOnTheServerWithTheTickedKindsAndAPushShowsOverTheHome()
+        {
+            await using var server = await MainPhone.SignIn(toHome: false);
+            Phone.SetPermission("POST_NOTIFICATIONS", true);
+            Screen.Tap("Notifications");
+            Screen.Tap("Nouveau document");
+            Screen.Back();
+            await Phone.NewToken("jeton-1");
+            await Phone.NewToken("jeton-2");
+            HeadlessPlatform.RunUntilIdle();
+            var tokens = (IDictionary)typeof(Store).GetField("_pushTokens", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server.App.Services.GetRequiredService<Store>());
+            var (_, model) = ((string, PushTokenModel))Assert.Single(tokens.Values.Cast<object>());
+            Assert.Equal("jeton-2", model.Token);
+            Assert.False(model.PushNotificationType.HasFlag(PushNotificationType.NewDocument));
+
+            Screen.Tap("Valider");
+            Screen.Back();
+            await Phone.PushMessage(new Dictionary<string, string> { ["Title"] = "Nouveau message", ["Body"] = "Dupont a écrit" });
+            HeadlessPlatform.RunUntilIdle();
+            Assert.Contains("Label: Nouveau message", Screen.Show());
         }
 
         [Fact]

@@ -35,6 +35,20 @@ namespace LannoTix.Tests.Jobs.MainPhone
         }
 
         [Fact]
+        public async Task ADocumentAddedOnTheServerWhileTheListIsOpenAppearsWhenTheListIsPulled()
+        {
+            await using var server = await MainPhone.SignIn();
+            Screen.Tap("Documents");
+            Screen.Back();
+            await server.PostFile("bilan.pdf", "%PDF-1.4 bilan", new { Title = "Bilan initial" });
+            Assert.DoesNotContain("Bilan initial", Screen.Show());
+
+            Screen.Pull(null);
+
+            Assert.Contains("Bilan initial", Screen.Show());
+        }
+
+        [Fact]
         public async Task ADocumentDeletedFromTheAccountAfterTheWarningIsDeletedOnTheServer()
         {
             await using var server = await TestServer.StartAsync();
