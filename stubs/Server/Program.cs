@@ -194,7 +194,7 @@ namespace LannoTix.Server
         /// </summary>
         private static DateTime D(string value)
         {
-            return string.IsNullOrEmpty(value) ? default(DateTime) : DateTimeOffset.Parse(value, System.Globalization.CultureInfo.InvariantCulture).DateTime;
+            return string.IsNullOrEmpty(value) ? default(DateTime) : DateTimeOffset.Parse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal).DateTime;
         }
     }
 
