@@ -46,8 +46,9 @@ namespace LannoTix.AndroidSMS.Services
 
       if (!(page is NavigationPage navigationPage)) return;
 
-      // Last throws when no page in the stack has a ViewModelBase binding context.
-      var lastPage = navigationPage.Navigation.NavigationStack.Last(x => x.BindingContext is ViewModelBase);
+      // The message is dropped when no page in the stack has a ViewModelBase binding context.
+      var lastPage = navigationPage.Navigation.NavigationStack.LastOrDefault(x => x.BindingContext is ViewModelBase);
+      if (lastPage == null) return;
       var genericView = (ViewModelBase)lastPage.BindingContext;
 
       genericView.MessageBox.SetMessage(pushData);
