@@ -29,9 +29,9 @@ namespace LannoTix.Extensions
             }
             using (var stream = await photo.OpenReadAsync())
             {
-                // File.OpenWrite keeps existing bytes past the new length, so a shorter photo
-                // written over a longer cached one keeps the old tail.
-                using (var newStream = File.OpenWrite(newFile))
+                // File.Create truncates any existing cached copy, so a shorter photo written over
+                // a longer cached one leaves no old tail.
+                using (var newStream = File.Create(newFile))
                 {
                     await stream.CopyToAsync(newStream);
                 }
