@@ -35,9 +35,9 @@ namespace LannoTix.Extensions
             float width = (canvas is SKCanvasView) ? (canvas as SKCanvasView).CanvasSize.Width : (canvas as SKGLView).CanvasSize.Width;
             float scalingFactorX = width / (float)canvas.Width;
 
-            // The factor is truncated to an int before multiplying, so 1.5 scales by 1 and 0.75
-            // gives 0.
-            return (int)scalingFactorX * point;
+            // The scaled result is truncated to an int after multiplying, so 1.5 scales 3 to 4
+            // and 0.75 scales 4 to 3.
+            return (int)(scalingFactorX * point);
         }
 
         public static float ScalingFactor(this View canvas)
