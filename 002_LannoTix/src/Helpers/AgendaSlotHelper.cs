@@ -45,8 +45,8 @@ namespace LannoTix.Helpers
             foreach (var appointment in appointments.Where(x => x.StartDateTime.Date == date.Date))
             {
                 // Times outside the agenda hours are clamped to the day's start or end.
-                var start = appointment.StartDateTime.Hour < _startHour ? dayStart : appointment.StartDateTime;
-                var end = appointment.EndDateTime.Hour >= _endHour ? dayEnd : appointment.EndDateTime;
+                var start = appointment.StartDateTime.Hour < _startHour ? dayStart : appointment.StartDateTime.Hour >= _endHour ? dayEnd : appointment.StartDateTime;
+                var end = appointment.EndDateTime.Hour >= _endHour ? dayEnd : appointment.EndDateTime.Hour < _startHour ? dayStart : appointment.EndDateTime;
                 var duration = (end - start).TotalMinutes;
                 var nbSlots = duration / mathOffsetForStep;
                 var slot = new TimeSlotModel(appointment, (int)duration, nbSlots) { Index = appointment.IndexInList };
