@@ -73,9 +73,8 @@ namespace LannoTix.Helpers
         }
 
         /// <summary>
-        /// Resends every report still waiting with force set, then deletes the file whatever the
-        /// outcome. Reports that fail again are written back during the loop but lost when the file
-        /// is deleted.
+        /// Resends every report still waiting with force set. Reports that are posted are removed,
+        /// and the file is deleted once none remain; reports that fail again are kept.
         /// </summary>
         public static async Task SendExceptions()
         {
@@ -87,6 +86,11 @@ namespace LannoTix.Helpers
             foreach (var report in ReportsToSend.ToList())
             {
                 await ReportErrorOrSave(report, true);
+            }
+
+            if (ReportsToSend.Any())
+            {
+                return;
             }
 
             MobileUnity
@@ -122,7 +126,7 @@ namespace LannoTix.Helpers
 
                 if (rest.IsSuccess)
                 {
-                    RemoveFromTemp(lastId);
+                    RemoveFromTemp(lastId == default ? e.Id : lastId);
                 }
             }
             catch (Exception)
