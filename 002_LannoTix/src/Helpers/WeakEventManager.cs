@@ -49,7 +49,7 @@ namespace LannoTix.Helpers
 
 		public void Add(object target, MethodInfo methodInfo)
 		{
-			_listeners.Add(new Subscription(new WeakReference(target), methodInfo));
+			_listeners.Add(new Subscription(target != null ? new WeakReference(target) : null, methodInfo));
 		}
 
 		public void HandleEvent(object sender, params object[] parameters)
