@@ -36,7 +36,10 @@ namespace LannoTix.Models.Local
                 using (var stream = GetStream())
                 {
                     var data = new byte[stream.Length];
-                    stream.Read(data, 0, (int)stream.Length);
+                    var offset = 0;
+                    int read;
+                    while (offset < data.Length && (read = stream.Read(data, offset, data.Length - offset)) > 0)
+                        offset += read;
                     return data;
                 }
             }
