@@ -353,7 +353,7 @@ namespace LannoTix.Models.Local
         {
             if (!IsCustomSmsSuggestionText)
             {
-                return "Bonjour, c'est votre kiné. Pour rappel, vous avez rendez-vous le %%d. Bonne journée!";
+                return "Bonjour, c'est votre kiné. Je vous propose un rendez-vous le %%d. Bonne journée!";
             }
             return CustomSmsSuggestionText;
         }
