@@ -42,6 +42,8 @@ namespace LannoTix.Models.Ui
         public void AddRange(IEnumerable<T> items)
         {
             Items.AddRange(items);
+            RaisePropertyChanged(nameof(Count));
+            RaisePropertyChanged(nameof(Trigger));
             ItemsUpdated?.Invoke();
         }
 
