@@ -27,7 +27,7 @@ namespace LannoTix.Models.Vega
 
         /// <summary>
         /// Travel type comes from the text after the first '=' in Comment. Text starting with "D"
-        /// gives "D", and text starting with "IF" keeps its first three characters. Anything else
+        /// gives "D", and text starting with "IF" keeps up to its first three characters. Anything else
         /// leaves it null.
         /// </summary>
         public SessionPrice ToSessionPrice()
@@ -44,7 +44,7 @@ namespace LannoTix.Models.Vega
                     if (strings[1].StartsWith("D"))
                         typeDeplacement = "D";
                     else if (strings[1].StartsWith("IF"))
-                        typeDeplacement = strings[1].Substring(0, 3);
+                        typeDeplacement = strings[1].Substring(0, Math.Min(3, strings[1].Length));
                 }
             }
 
