@@ -215,6 +215,7 @@ namespace LannoTix.Repositories
                 return;
             await DeleteMotiveAndAssetRelation(appointmentToDelete);
             await _db.DeleteAllAsync<Appointment>(appointmentToDelete);
+            AppointmentIds?.ExceptWith(appointmentToDelete.Select(x => x.Id));
         }
         /// <summary>
         /// Relation rows are deleted and then inserted again rather than diffed, so after an update
