@@ -95,10 +95,10 @@ namespace LannoTix.Repositories
                 // Set only after a successful call, so a failed call is retried next time.
                 _lastRefresh = now;
 
-                // An empty answer returns nothing and leaves the tables and cache as they are.
+                // An empty answer returns the local list and leaves the tables and cache as they are.
                 if (!motives.Any())
                 {
-                    return Enumerable.Empty<Motive>();
+                    return localMotives;
                 }
 
                 if (localMotives.Any())
