@@ -49,10 +49,13 @@ namespace LannoTix.Repositories
                     return _parametersWebService;
                 }
 
-                // The result is stored even if null, since this code does not check what
-                // GetIfNewer returns when nothing is newer.
-                UserSettings.Current.PhysicianParameters = physicianParameters;
-                UserSettings.Current.Save();
+                // The result is stored only if not null, since GetIfNewer returns nothing
+                // when nothing is newer.
+                if (physicianParameters != null)
+                {
+                    UserSettings.Current.PhysicianParameters = physicianParameters;
+                    UserSettings.Current.Save();
+                }
 
                 return _parametersWebService;
             }
