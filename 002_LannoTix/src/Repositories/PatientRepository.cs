@@ -429,11 +429,11 @@ namespace LannoTix.Repositories
 
                     if (filters.TryGetValue(patient.Id, out var patientFilters))
                     {
-                        // Each pass overwrites the list, so the entry keeps only the filters of
-                        // the last relation's physician.
+                        // Each pass adds the filters of that relation's physician to the list.
                         foreach (var patientRelation in relation)
                         {
-                            model.QueueFilters = patientFilters.Where(x => x.PhysicianId == patientRelation.PhysicianId).Distinct()
+                            model.QueueFilters = (model.QueueFilters ?? Enumerable.Empty<WeekDayFilter>())
+                                .Concat(patientFilters.Where(x => x.PhysicianId == patientRelation.PhysicianId)).Distinct()
                                 .ToList();
                         }
                     }
