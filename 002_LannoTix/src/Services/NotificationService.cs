@@ -11,12 +11,13 @@ namespace LannoTix.Services
     {
         static NotificationService()
         {
-            // This handler forwards connectivity changes into the same manager that holds
+            // This handler forwards connectivity changes into a manager kept apart from
             // NotificationReceived subscribers.
-            Plugin.Connectivity.CrossConnectivity.Current.ConnectivityChanged += (s, e) => Manager.HandleEvent(s, s, e);
+            Plugin.Connectivity.CrossConnectivity.Current.ConnectivityChanged += (s, e) => ConnectivityManager.HandleEvent(s, s, e);
         }
 
         private static readonly WeakEventManager Manager = new WeakEventManager();
+        private static readonly WeakEventManager ConnectivityManager = new WeakEventManager();
         public static event NotificationEventHandler NotificationReceived
         {
             add => Manager.Add(value.Target, value.GetMethodInfo());
