@@ -308,13 +308,16 @@ namespace LannoTix.ViewModels.Account
                 }
 
                 // Non-numeric text leaves Zipcode unchanged: "75001" sets 75001, and "75A" keeps
-                // the previous value. Numeric text beyond int range throws OverflowException,
-                // which is not caught here.
+                // the previous value. Numeric text beyond int range also keeps the previous
+                // value.
                 try
                 {
                     Zipcode = int.Parse(Zipstr);
                 }
                 catch (FormatException)
+                {
+                }
+                catch (OverflowException)
                 {
                 }
             }
