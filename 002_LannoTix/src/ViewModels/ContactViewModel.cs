@@ -114,8 +114,8 @@ namespace LannoTix.ViewModels
                 return false;
             }
 
-            // Blocks a second send while one is in flight. The flag is not reset if the post
-            // throws.
+            // Blocks a second send while one is in flight. The flag is reset whether the post
+            // completes or throws.
             if (_executing)
             {
                 return false;
@@ -123,23 +123,28 @@ namespace LannoTix.ViewModels
 
             _executing = true;
 
-            var model = new ContactApiModel
+            try
             {
-                Application = "MonRdvKiné",
-                Title = Title,
-                Text = Message,
-                Type = _type,
-                Platform = Xamarin.Forms.Device.RuntimePlatform + " " + Xamarin.Forms.Device.Idiom.ToString(),
-                Username = UserSettings.Current?.Username ?? GlobalSettings.Current?.LastUsername,
-                Version = MobileUnity.Resolve<IDeviceApi>().Version
-            };
+                var model = new ContactApiModel
+                {
+                    Application = "MonRdvKiné",
+                    Title = Title,
+                    Text = Message,
+                    Type = _type,
+                    Platform = Xamarin.Forms.Device.RuntimePlatform + " " + Xamarin.Forms.Device.Idiom.ToString(),
+                    Username = UserSettings.Current?.Username ?? GlobalSettings.Current?.LastUsername,
+                    Version = MobileUnity.Resolve<IDeviceApi>().Version
+                };
 
-            var message = await WebApiHelper.PostAsync(model, ApiAccessPoint.Contact);
+                var message = await WebApiHelper.PostAsync(model, ApiAccessPoint.Contact);
 
-            _executing = false;
-
-            // Only a 200 status counts as sent; any other success code is reported as failure.
-            return message.StatusCode == System.Net.HttpStatusCode.OK;
+                // Only a 200 status counts as sent; any other success code is reported as failure.
+                return message.StatusCode == System.Net.HttpStatusCode.OK;
+            }
+            finally
+            {
+                _executing = false;
+            }
         }
 
         /// <summary>
