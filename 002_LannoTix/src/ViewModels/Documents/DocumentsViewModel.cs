@@ -183,7 +183,7 @@ namespace LannoTix.ViewModels.Documents
                 }
                 else Title = "Mes Documents";
 
-                await Task.Run(InitializeAsync);
+                await InitializeAsync();
             }
             finally
             {
