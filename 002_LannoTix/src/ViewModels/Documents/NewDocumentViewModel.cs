@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using LannoTix.Extensions;
 using LannoTix.Interfaces.Views;
@@ -122,9 +123,9 @@ namespace LannoTix.ViewModels.Documents
         private string MoveFile()
         {
             var fileService = MobileUnity.Resolve<IFileService>();
-            // The destination uses only the file name, so two attachments with the same name map
-            // to the same path.
-            var destination = fileService.GetFilePath("photos", FileData.Filename);
+            // The destination gets a folder of its own, so two attachments with the same name map
+            // to different paths and keep the name that is uploaded.
+            var destination = fileService.GetFilePath(System.IO.Path.Combine("photos", Guid.NewGuid().ToString("N")), FileData.Filename);
 
             fileService.Move(FileData.Path, destination);
 
