@@ -424,12 +424,11 @@ namespace LannoTix.ViewModels
         public void GenerateAppointmentGroups()
         {
             // This is a dumb way to control this, but a quick fix nevertheless
-            if (_waitingNb > 1)
+            if (System.Threading.Interlocked.Increment(ref _waitingNb) > 2)
             {
+                System.Threading.Interlocked.Decrement(ref _waitingNb);
                 return;
             }
-
-            _waitingNb++;
 
             lock (_lockGeneration)
             {
@@ -470,7 +469,7 @@ namespace LannoTix.ViewModels
                     RefreshAppointmentGroups(groupsToAdd, toRemove);
                 });
 
-                _waitingNb--;
+                System.Threading.Interlocked.Decrement(ref _waitingNb);
             }
         }
 
