@@ -253,9 +253,11 @@ namespace LannoTix.ViewModels.Parameters
         {
             if (_userSettings.AgendaStartHour > _userSettings.AgendaEndHour)
             {
-                // When start is after end, end becomes start minus one. For example, start 10 and
-                // end 8 gives end 9, which is still before start.
-                _userSettings.AgendaEndHour = _userSettings.AgendaStartHour -1 ;
+                // When start is after end, the two are swapped. For example, start 10 and
+                // end 8 gives start 8 and end 10.
+                var endHour = _userSettings.AgendaEndHour;
+                _userSettings.AgendaEndHour = _userSettings.AgendaStartHour;
+                _userSettings.AgendaStartHour = endHour;
             }
 
             // Only a lower bound is applied. Counts above 7 are kept as stored.

@@ -33,7 +33,7 @@ namespace LannoTix.Tests.Jobs.Shared
             Screen.Tap("Valider");
 
             Assert.Contains("WpfHomeView", Screen.Show());
-            Assert.Equal((22, 21, 80), (UserSettings.Current.AgendaStartHour, UserSettings.Current.AgendaEndHour, UserSettings.Current.AgendaLineHeight));
+            Assert.Equal((8, 22, 80), (UserSettings.Current.AgendaStartHour, UserSettings.Current.AgendaEndHour, UserSettings.Current.AgendaLineHeight));
         }
 
         [Fact]
