@@ -357,6 +357,7 @@ namespace LannoTix.ViewModels.Patients
             try
             {
                 var visits = await GetNotifications(_notificationSkipPosition);
+                SetPhysicianName(visits);
                 // The offset advances by a full page even when fewer items came back. NoMoreData
                 // marks the end in that case.
                 _notificationSkipPosition += NotificationBulkCount;
