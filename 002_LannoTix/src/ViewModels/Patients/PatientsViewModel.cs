@@ -52,6 +52,7 @@ namespace LannoTix.ViewModels.Patients
         private async Task GetCachedData()
         {
             _allPatients = await _patientRepository.All();
+            _isPhoneNumbersFilled = false;
             var queues = await _patientRepository.GetQueueList();
 
             // Bound properties are set on the main thread because this method runs inside
@@ -149,6 +150,7 @@ namespace LannoTix.ViewModels.Patients
             var queues = await _patientRepository.GetQueueList();
 
             _allPatients = await _patientRepository.All();
+            _isPhoneNumbersFilled = false;
 
             App.InvokeOnMainThread(() =>
             {
