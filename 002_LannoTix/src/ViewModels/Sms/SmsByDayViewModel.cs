@@ -108,12 +108,12 @@ namespace LannoTix.ViewModels.Sms {
 
 
         private async Task Refresh(bool force) {
-            // Runs off the UI thread; IsRefreshing is not reset on the offline path, so the
-            // caller's spinner stays on there.
+            // Runs off the UI thread; IsRefreshing is reset on every path, including offline.
             await Task.Run(async () => {
                 if (!IsConnected) {
                     MessageBox.SetMessage(MessageType.Error, "Veuillez vous connecter à internet.");
                     Items = null;
+                    IsRefreshing = false;
                     return;
                 }
 
@@ -208,6 +208,11 @@ namespace LannoTix.ViewModels.Sms {
 
                 if (string.IsNullOrEmpty(Text)) {
                     MessageBox.SetMessage(MessageType.Error, "Veuillez saisir un message à envoyer.");
+                    return;
+                }
+
+                if (Items == null) {
+                    MessageBox.SetMessage(MessageType.Warning, "Aucun rendez-vous à envoyer.");
                     return;
                 }
 
