@@ -142,11 +142,11 @@ namespace LannoTix.ViewModels.Sms
                 var newKeys = pickers.Select(x => x.Key).ToList();
                 if (keys.HasSameElements(newKeys))
                     return;
-                // This branch can only run after Physicians was already set, so physicians is
-                // non-null here.
+                // This branch can only run after Physicians was already set; physicians may still
+                // be null here.
                 UserSettings.OfficePhysicians = new OfficePhysicians
                 {
-                    Physicians = physicians.Where(x=>x.HasReaderAccess).ToList(),
+                    Physicians = physicians?.Where(x=>x.HasReaderAccess).ToList(),
                     Current = UserSettings.OfficePhysicians?.Current
                 };
                 UserSettings.Save();
@@ -197,6 +197,7 @@ namespace LannoTix.ViewModels.Sms
                 {
                     MessageBox.SetMessage(MessageType.Warning, "Veuillez vous connecter à internet.", false);
                     Items = null;
+                    IsRefreshing = false;
                     return;
                 }
                 try
@@ -253,7 +254,7 @@ namespace LannoTix.ViewModels.Sms
                 FeedBack = "Envoi en cours";
 
                 // Rows without a phone are skipped even when ticked.
-                var patients = Items.Where(x => x.IsSelected && x.HasPhone).ToList();
+                var patients = Items?.Where(x => x.IsSelected && x.HasPhone).ToList() ?? new List<SelectionViewModel<PatientAppointmentSummary>>();
                 var isForOffice = SelectedPhysician?.Key == "-1";
                 var physicianName = isForOffice ? null : SelectedPhysician?.DisplayValue;
 
