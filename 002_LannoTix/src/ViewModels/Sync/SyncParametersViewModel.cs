@@ -156,10 +156,10 @@ namespace LannoTix.ViewModels.Sync
                 }
                 else
                 {
-                    // Adds a mapping when none exists or it has no local physician. An entry
-                    // without a local physician is not replaced, so repeated runs can append
-                    // duplicates for the same office physician.
-                    physicianMapping = new PhysicianMapping() { OfficePhysician = physician };
+                    // Adds a mapping when none exists. An existing entry without a local
+                    // physician is reused and matched again.
+                    var isNewMapping = physicianMapping == null;
+                    physicianMapping = physicianMapping ?? new PhysicianMapping() { OfficePhysician = physician };
                     // The match treats hyphens as spaces and ignores case. For example,
                     // "Jean-Marc" becomes "JEAN MARC".
                     var upperLastName = physician.LastName.ToUpper().Replace('-', ' ');
@@ -167,7 +167,8 @@ namespace LannoTix.ViewModels.Sync
                     // Uses substring containment, so the first local physician whose names contain
                     // both parts wins. With no match, LocalPhysician is null.
                     physicianMapping.LocalPhysician = localPhysicians.FirstOrDefault(x => x.LastName.ToUpper().Contains(upperLastName) && x.FirstName.ToUpper().Contains(upperFirstName));
-                    localMapping.Add(physicianMapping);
+                    if (isNewMapping)
+                        localMapping.Add(physicianMapping);
                 }
                 physicianMapping.LocalPhysicians = localPhysicians;
             }
