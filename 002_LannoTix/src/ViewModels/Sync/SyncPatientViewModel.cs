@@ -185,6 +185,7 @@ namespace LannoTix.ViewModels.Sync
                     return;
                 _selectedSyncStatusFilter = value;
                 RaisePropertyChanged("SelectedSyncStatusFilter");
+                UpdatePatients();
             }
         }
 
@@ -235,7 +236,7 @@ namespace LannoTix.ViewModels.Sync
                     // match how ExactSearch is built for stored patients.
                     var exactSearch =
                         $"{localPatient.FirstName?.RemoveDiacritics().Replace(" ", "").Replace("-", "").ToUpper()}{localPatient.LastName?.RemoveDiacritics().Replace(" ", "").Replace("-", "").ToUpper()}";
-                    var remotePatient = patientsFromDb.FirstOrDefault(x => x.LocalRef == localPatient.LocalRef || x.ExactSearch == exactSearch);
+                    var remotePatient = patientsFromDb.FirstOrDefault(x => x.LocalRef == localPatient.LocalRef || (string.IsNullOrEmpty(x.LocalRef) && x.ExactSearch == exactSearch));
                     if (remotePatient != null)
                     {
                         localPatient.RemoteId = remotePatient.Id;
@@ -260,15 +261,14 @@ namespace LannoTix.ViewModels.Sync
                         }
                     }
 
-                    // Unlike the exact key, these calls are not null-conditional, so a null
-                    // FirstName or LastName throws. The catch below then shows the exception in
-                    // Message and the whole verification stops.
-                    var localFirstName = localPatient.FirstName.RemoveDiacritics().Replace(" ", "").Replace("-", "").ToUpper();
-                    var localLastName = localPatient.LastName.RemoveDiacritics().Replace(" ", "").Replace("-", "").ToUpper();
+                    // Like the exact key, these calls are null-conditional; a record with a null
+                    // FirstName or LastName skips the loose-name pass and is treated as new.
+                    var localFirstName = localPatient.FirstName?.RemoveDiacritics().Replace(" ", "").Replace("-", "").ToUpper();
+                    var localLastName = localPatient.LastName?.RemoveDiacritics().Replace(" ", "").Replace("-", "").ToUpper();
                     // Containment goes both ways, so "JEAN" and "JEANLUC" match each other. Only
                     // unclaimed remote patients with a first name are considered, and the first
                     // one in database order is taken.
-                    remotePatient = patientsFromDb.Where(x => string.IsNullOrEmpty(x.LocalRef) && x.FirstName != null && (x.FirstNameUpper.Contains(localFirstName) || localFirstName.Contains(x.FirstNameUpper)) &&
+                    remotePatient = localFirstName == null || localLastName == null ? null : patientsFromDb.Where(x => string.IsNullOrEmpty(x.LocalRef) && x.FirstName != null && (x.FirstNameUpper.Contains(localFirstName) || localFirstName.Contains(x.FirstNameUpper)) &&
                                                               (x.LastNameUpper.Contains(localLastName) || localLastName.Contains(x.LastNameUpper))).ToList()
                         .FirstOrDefault();
 
