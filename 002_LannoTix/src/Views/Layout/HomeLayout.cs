@@ -44,7 +44,7 @@ namespace LannoTix.Views.Layout
 
             // Example: width 450 gives 3 columns; with SeperatorSize 1, tiles are (450 - 2) / 3 ≈
             // 149.3 wide.
-            var columnCount = (int)Math.Floor(width / MinimumWidth);
+            var columnCount = Math.Max(1, (int)Math.Floor(width / MinimumWidth));
             var seperatorCount = columnCount - 1;
 
             var itemWidth = (width - (seperatorCount * SeperatorSize)) / columnCount;
@@ -90,14 +90,16 @@ namespace LannoTix.Views.Layout
             }
 
             // With unbounded width every visible child goes in a single row of 140-wide tiles.
-            var columnCount = double.IsInfinity(widthConstraint) ? childCount : (int)Math.Floor(widthConstraint / MinimumWidth);
+            var columnCount = double.IsInfinity(widthConstraint) ? childCount : Math.Max(1, (int)Math.Floor(widthConstraint / MinimumWidth));
             var childWidth = double.IsInfinity(widthConstraint) ? 140 : widthConstraint / columnCount;
            
             // Rows = ceil(children / columns); example: 5 tiles at 3 columns gives 2 rows, height
             // 280. Separators are not counted.
             var height = Math.Ceiling(double.IsInfinity(widthConstraint) ? 1 : (childWidth * childCount) / widthConstraint) * RowHeight;
 
-            return new SizeRequest(new Size(widthConstraint, height));
+            var requestWidth = double.IsInfinity(widthConstraint) ? childCount * MinimumWidth : widthConstraint;
+
+            return new SizeRequest(new Size(requestWidth, height));
         }
     }
 }
