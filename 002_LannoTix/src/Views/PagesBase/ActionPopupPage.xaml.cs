@@ -137,7 +137,7 @@ namespace LannoTix.Views.PagesBase
         {
             if (_actionButton != null)
             {
-                _header.Children.Remove(_actionButton);
+                _header?.Children.Remove(_actionButton);
             }
         }
 
