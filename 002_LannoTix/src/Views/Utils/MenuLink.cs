@@ -51,6 +51,7 @@ namespace LannoTix.Views.Utils
             ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
             ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
+            Children.Add(_iconButton, 0, 0);
             Children.Add(_button, 1, 0);
         }
 
