@@ -90,9 +90,7 @@ namespace LannoTix.Views.WPF
 
         private void Picker_OnSelectedIndexChanged(object sender, EventArgs e)
         {
-            // The picker's SelectedItem binding updates the filter; this call reapplies the
-            // updated-status filter on every selection change.
-            _syncPatientViewModel.ToggleUpdated();
+            // The picker's SelectedItem binding sets the filter, which reapplies it.
 
         }
     }
