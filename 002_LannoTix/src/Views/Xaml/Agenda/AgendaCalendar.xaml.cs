@@ -165,12 +165,20 @@ namespace LannoTix.Views.Xaml.Agenda
             if (e.PropertyName != nameof(_agendaViewModel.AgendaColor))
                 return;
 
-            if (_agendaSlots?.Any() == true)
+            await _calendarUpdateSemaphore.WaitAsync();
+            try
             {
-                foreach (var slot in _agendaSlots)
+                if (_agendaSlots?.Any() == true)
                 {
-                    slot.SetColors(_agendaViewModel.AgendaColor);
+                    foreach (var slot in _agendaSlots)
+                    {
+                        slot.SetColors(_agendaViewModel.AgendaColor);
+                    }
                 }
+            }
+            finally
+            {
+                _calendarUpdateSemaphore.Release();
             }
         }
 
@@ -227,7 +235,7 @@ namespace LannoTix.Views.Xaml.Agenda
             _agendaInfo.StartHour = startHour;
             _agendaInfo.EndHour = endHour;
             var hourCount = endHour - startHour;
-            var colCount = AppointmentsInfo.Count;
+            var colCount = AppointmentsInfo?.Count ?? 0;
             DefineRowsAndColumns(hourCount, colCount);
             var viewsToAdd = new List<View>();
             var viewsToRemove = new List<View>();
@@ -468,7 +476,11 @@ namespace LannoTix.Views.Xaml.Agenda
 
             // cleaning and resetting properties
             if (AppointmentsInfo?.Any() != true)
+            {
+                _currentColCount = 0;
+                _agendaSlots = null;
                 return;
+            }
 
             _agendaSlots = new List<AgendaSlot>();
             await Task.Run(() =>
@@ -515,6 +527,7 @@ namespace LannoTix.Views.Xaml.Agenda
                     // Reuses a recycled slot when one is available.
                     var agendaSlot = _agendaSlotStack.Count > 0 ? _agendaSlotStack.Pop() : new AgendaSlot();
                     agendaSlot.Position(appointment, _agendaInfo, i);
+                    agendaSlot.Clicked -= AgendaSlotOnClicked;
                     agendaSlot.Clicked += AgendaSlotOnClicked;
                     result.Add(agendaSlot);
                 }
