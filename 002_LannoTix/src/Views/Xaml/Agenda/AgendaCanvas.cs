@@ -78,9 +78,11 @@ namespace LannoTix.Views.Xaml.Agenda
             float xSkia = x * _scalingFactor;
             float ySkia = y * _scalingFactor;
 
+            if (_slots == null) return null;
+
             foreach (List<AgendaSlotCanvas> _ in _slots.Select(slot => slot.ToList()))
             {
-                AgendaSlotCanvas slotFound = _.Find(a => xSkia >= a.X && xSkia <= a.XMax && ySkia >= a.Y && ySkia <= a.YMax);
+                AgendaSlotCanvas slotFound = _.Find(a => a != null && xSkia >= a.X && xSkia <= a.XMax && ySkia >= a.Y && ySkia <= a.YMax);
                 
                 // Slots whose appointment already has a client are ignored. The search then moves
                 // on to the next day column.
@@ -207,7 +209,7 @@ namespace LannoTix.Views.Xaml.Agenda
         {
             SKCanvas surface = e.Surface.Canvas;
 
-            if(AppointmentsInfo?.Any() != true) return;
+            if(AppointmentsInfo?.Any() != true) { _slots = null; return; }
 
             // Paints are static and keep the scaling factor of the first canvas painted.
             if (_agendaPaints == null) _agendaPaints = new AgendaPaints(_scalingFactor);
