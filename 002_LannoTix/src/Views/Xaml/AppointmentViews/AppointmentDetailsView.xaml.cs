@@ -98,14 +98,18 @@ namespace LannoTix.Views.Xaml.AppointmentViews
                 AddAction(AwesomeCharV5.Trash, "Supprimer", DeleteSlot);
                 AddAction(AwesomeCharV5.Fa_User_Secret, "RDV privé", NavigateToAddPrivate);
                 AddAction(AwesomeCharV5.Fa_User_Plus, "Mettre un patient", NavigateToAddPatient);
-                // "RDV privé" and "Déplacer" have no matching RemoveAction here, so once added
-                // they stay on the panel when the status later changes.
+                // "Déplacer" is shared with Confirmed and ToBeConfirmed, so it is removed only
+                // for the other statuses.
                 AddAction(AwesomeCharV5.Fa_Arrows_Alt, "Déplacer", NavigateToMoveAppointment);
             }
             else
             {
                 RemoveAction("Mettre un patient", NavigateToAddPatient);
                 RemoveAction("Supprimer", DeleteSlot);
+                RemoveAction("RDV privé", NavigateToAddPrivate);
+                if (_appointmentViewModel.Appointment.Status != AppointmentStatus.Confirmed &&
+                    _appointmentViewModel.Appointment.Status != AppointmentStatus.ToBeConfirmed)
+                    RemoveAction("Déplacer", NavigateToMoveAppointment);
             }
         }
 
