@@ -103,7 +103,7 @@ namespace LannoTix.Views.Xaml
             // patient list found is removed.
             foreach (var view in Navigation.NavigationStack.ToList())
             {
-                if (view is PatientsView.PatientsListView)
+                if (_popPatientList && view is PatientsView.PatientsListView)
                 {
                     Navigation.RemovePage(view);
                     break;
