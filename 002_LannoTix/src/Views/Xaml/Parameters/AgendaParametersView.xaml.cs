@@ -55,7 +55,9 @@ namespace LannoTix.Views.Xaml.Parameters
         {
             // Resets the checkbox from the saved setting each time the view appears, since
             // toggling it only opens the warning.
+            _lock = true;
             CheckBox.IsToggled = Models.Local.UserSettings.Current.SyncOffice;
+            _lock = false;
             return Task.FromResult(0);
         }
 
