@@ -79,11 +79,15 @@ namespace LannoTix.Views.Xaml
                 return;
             }
 
-            // When editing, the detail view underneath is popped first so the newly pushed one
+            // When editing, the detail view underneath is removed first so the newly pushed one
             // replaces it instead of stacking a duplicate.
             if (!isNewPatient)
             {
-                await Navigation.PopAsync();
+                var detailView = Navigation.NavigationStack.TakeWhile(p => p != this).LastOrDefault();
+                if (detailView != null)
+                {
+                    Navigation.RemovePage(detailView);
+                }
             }
 
             // The pushed detail view uses the summary returned after saving, since a new patient
