@@ -34,7 +34,12 @@ namespace LannoTix.Tests.Jobs.PhoneSms
         public async Task ManualRemindersTextTomorrowsPatients()
         {
             await using var phone = await StartWithOnePatient();
-            SendReminders();
+            Screen.Tap("Rappel SMS");
+            // A row of the list opens its appointment.
+            Screen.Tap("[0]");
+            Assert.StartsWith("== NavigationPageBase > AppointmentTabbedView", Screen.Show());
+            Screen.Back();
+            Screen.Tap("Envoyer maintenant");
 
             Assert.Contains("Un SMS envoyé.", Screen.Show());
             var sms = Assert.Single(Phone.Outbox);

@@ -110,12 +110,7 @@ namespace LannoTix.Views.Xaml.Reminders
 
             var visualElement = e.SelectedItem as VisualElement;
 
-            if (visualElement == null)
-            {
-                return;
-            }
-
-            var appointment = visualElement.BindingContext as Appointment;
+            var appointment = (visualElement != null ? visualElement.BindingContext : e.SelectedItem) as Appointment;
 
             if (appointment == null)
             {
