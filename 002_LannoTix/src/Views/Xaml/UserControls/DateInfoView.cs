@@ -35,7 +35,7 @@ namespace LannoTix.Views.Xaml.UserControls
             if (_dateInfo != null)
             {
                 SetDayName(dateInfo, format);
-                if (dateInfo.DateTime.DayOfYear == _dateInfo.DateTime.DayOfYear && dateInfo.IsFromViewModel == _dateInfo.IsFromViewModel)
+                if (dateInfo.DateTime.Date == _dateInfo.DateTime.Date && dateInfo.IsFromViewModel == _dateInfo.IsFromViewModel)
                 {
                     if (dateInfo.IsSelected != _dateInfo.IsSelected)
                     {
