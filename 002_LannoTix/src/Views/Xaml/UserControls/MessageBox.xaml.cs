@@ -78,12 +78,13 @@ namespace LannoTix.Views.Xaml.UserControls
                 }
                 // Colours are applied on the main thread because PropertyChanged may be raised
                 // from a background thread.
-                App.InvokeOnMainThread(() => SetMessageBoxColors());
-                
-                // This runs without the main-thread dispatch, so it can run before
-                // SetMessageBoxColors, which sets CloseButton.IsVisible again from ShowCloseButton
-                // or forces it on for push notifications.
-                UpdateCloseButtonVisibility(_messageBoxViewModel.MessageType);
+                // SetMessageBoxColors runs last and sets CloseButton.IsVisible again from
+                // ShowCloseButton, hides it for the spinner, or forces it on for push notifications.
+                App.InvokeOnMainThread(() =>
+                {
+                    UpdateCloseButtonVisibility(_messageBoxViewModel.MessageType);
+                    SetMessageBoxColors();
+                });
             }
         }
 
@@ -120,6 +121,7 @@ namespace LannoTix.Views.Xaml.UserControls
                     SetColorAndIcon(WorkInProgressColor, AwesomeCharV5.ExclamationTriangle);
                     Icon.IsVisible = false;
                     ActivityIndicator.IsVisible = true;
+                    CloseButton.IsVisible = false;
                     break;
                 case MessageType.PushNotification:
                     SetColorAndIcon("#1976D2", AwesomeCharV5.Bell);
