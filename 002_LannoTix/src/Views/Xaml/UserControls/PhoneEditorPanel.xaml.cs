@@ -52,8 +52,8 @@ namespace LannoTix.Views.Xaml.UserControls {
         }
 
         /// <summary>
-        /// phones must not be null. The old collection is unsubscribed first so its changes no
-        /// longer reach this panel.
+        /// phones may be null, which leaves the panel empty. The old collection is unsubscribed
+        /// first so its changes no longer reach this panel.
         /// </summary>
         public void SetPhones(ObservableCollection<PhoneNumber> phones) {
             if (_observablePhoneCollection != null) {
@@ -61,7 +61,9 @@ namespace LannoTix.Views.Xaml.UserControls {
             }
 
             _observablePhoneCollection = phones;
-            phones.CollectionChanged += PhonesOnCollectionChanged;
+            if (phones != null) {
+                phones.CollectionChanged += PhonesOnCollectionChanged;
+            }
 
             UpdatePanel();
         }
@@ -71,6 +73,9 @@ namespace LannoTix.Views.Xaml.UserControls {
         /// </summary>
         private void UpdatePanel() {
             PhonePanel.Children.Clear();
+            if (_observablePhoneCollection == null) {
+                return;
+            }
             foreach (var phone in _observablePhoneCollection) {
                 var phoneNumber = new PhoneEditor();
                 phoneNumber.SetPhone(phone, _observablePhoneCollection);
