@@ -141,6 +141,7 @@ namespace LannoTix.Views.Xaml.UserControls
             if (phoneNumbers == null || !phoneNumbers.Any())
             {
                 mgv.PhoneViews = null;
+                mgv.PhoneList.Children.Clear();
                 mgv.NoPhoneLabel.IsVisible = true;
                 return;
             }
