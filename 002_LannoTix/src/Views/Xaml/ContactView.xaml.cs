@@ -121,7 +121,7 @@ namespace LannoTix.Views.Xaml
             EditButton.Scale = 0;
             CloseButton.Scale = 0;
             
-            // I am using IsVisible rather that opacity because the id could cause focus on the hidden buttons. (issue #66485)
+            // I am using IsVisible rather that opacity because the id could cause focus on the hidden buttons.
             RetryButton.IsVisible = true;
             EditButton.IsVisible = true;
             CloseButton.IsVisible = true;

@@ -19,8 +19,8 @@ using Xunit;
 namespace LannoTix.Tests.Jobs.MainPhone
 {
     /// <summary>
-    /// B1 agenda, B2 add to the agenda, B5 book an appointment, B6 appointments to confirm,
-    /// B7 latest notifications and push messages.
+    /// The agenda, adding to the agenda, booking an appointment, appointments to confirm,
+    /// latest notifications and push messages.
     /// </summary>
     public class AppointmentJobsTests
     {

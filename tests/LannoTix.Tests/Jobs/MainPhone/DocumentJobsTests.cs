@@ -13,7 +13,7 @@ using Xunit;
 
 namespace LannoTix.Tests.Jobs.MainPhone
 {
-    /// <summary>B8 documents (browse, download, edit, delete), B9 add a document and the upload queue.</summary>
+    /// <summary>Documents (browse, download, edit, delete), adding a document and the upload queue.</summary>
     public class DocumentJobsTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace LannoTix.Tests.Jobs.MainPhone
 {
-    /// <summary>B10 notes, B11 QR codes, B12 phone-book sync.</summary>
+    /// <summary>Notes, QR codes, phone-book sync.</summary>
     public class NotesQrPhoneBookJobsTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LannoTix.Tests.Jobs.MainPhone
 {
-    /// <summary>B3 patients list and waiting list, B4 create / edit a patient.</summary>
+    /// <summary>Patients list and waiting list, create / edit a patient.</summary>
     public class PatientJobsTests
     {
         [Fact]

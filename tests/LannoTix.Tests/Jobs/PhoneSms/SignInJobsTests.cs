@@ -21,7 +21,7 @@ using Xunit;
 
 namespace LannoTix.Tests.Jobs.PhoneSms
 {
-    /// <summary>A1–A6 on the SMS phone: sign-in, account, new version, permissions, push opt-in, home, log-out.</summary>
+    /// <summary>The SMS phone: sign-in, account, new version, permissions, push opt-in, home, log-out.</summary>
     public class SignInJobsTests
     {
         /// <summary>Signs in, validates the first-run settings and leaves the notifications offer.</summary>

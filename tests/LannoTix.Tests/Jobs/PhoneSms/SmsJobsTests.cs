@@ -9,7 +9,7 @@ using Xunit;
 
 namespace LannoTix.Tests.Jobs.PhoneSms
 {
-    /// <summary>A7–A12 on the SMS phone: what the phone's outbox holds after each way of texting patients.</summary>
+    /// <summary>The SMS phone: what the phone's outbox holds after each way of texting patients.</summary>
     public class SmsJobsTests
     {
         private static readonly DateTime Tomorrow = DateTime.Today.AddDays(1);

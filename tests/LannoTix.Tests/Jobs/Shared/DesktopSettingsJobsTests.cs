@@ -14,7 +14,7 @@ using Xunit;
 namespace LannoTix.Tests.Jobs.Shared
 {
     /// <summary>
-    /// A13, A15, A19 as the desktop program shows them: its home's "Configurer" and "Déconnexion" tiles, signed in as kine.martin.
+    /// The settings jobs as the desktop program shows them: its home's "Configurer" and "Déconnexion" tiles, signed in as kine.martin.
     /// </summary>
     public class DesktopSettingsJobsTests
     {

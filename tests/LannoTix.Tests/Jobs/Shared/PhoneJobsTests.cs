@@ -16,7 +16,7 @@ using Xunit;
 namespace LannoTix.Tests.Jobs.Shared
 {
     /// <summary>
-    /// A14, A16–A18, A20–A23 as the SMS phone program reaches them: its first-run settings, its home tiles, and
+    /// The shared jobs as the SMS phone program reaches them: its first-run settings, its home tiles, and
     /// the appointment a push banner opens. Signed in as kine.martin; the background work the sign-in queues has run.
     /// </summary>
     public class PhoneJobsTests
