@@ -119,8 +119,8 @@ namespace LannoTix.ViewModels.Parameters
                 ? "Rappels SMS"
                 : "SMS";
 
-            // Contact sync is offered only on the WPF platform, so it is hidden on iOS and
-            // Android.
+            // Sync with the practice software is offered only on the WPF platform, so it is hidden
+            // on iOS and Android.
             ShowSyncParameters = platform == "WPF";
 
             Version = MobileUnity.Resolve<IDeviceApi>().Version;
