@@ -91,7 +91,7 @@ namespace LannoTix.Views.Layout
 
             // With unbounded width every visible child goes in a single row of 140-wide tiles.
             var columnCount = double.IsInfinity(widthConstraint) ? childCount : Math.Max(1, (int)Math.Floor(widthConstraint / MinimumWidth));
-            var childWidth = double.IsInfinity(widthConstraint) ? 140 : widthConstraint / columnCount;
+            var childWidth = double.IsInfinity(widthConstraint) ? MinimumWidth : widthConstraint / columnCount;
            
             // Rows = ceil(children / columns); example: 5 tiles at 3 columns gives 2 rows, height
             // 280. Separators are not counted.
