@@ -42,7 +42,7 @@ namespace LannoTix.Views.Xaml.Parameters
             get => this._parentPage;
             set
             {
-                if (object.Equals((object) this._parentPage, (object) value))
+                if (Equals(_parentPage, value))
                     return;
                 this._parentPage = value;
                 this.OnPropertyChanged(nameof (ParentPage));
