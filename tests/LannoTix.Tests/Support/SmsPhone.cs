@@ -14,7 +14,7 @@ using Plugin.Permissions;
 namespace LannoTix.Tests.Support
 {
     /// <summary>
-    /// The SMS app (001) launched as the phone host launches it (stubs/AndroidHost), in a new storage,
+    /// The SMS app (LannoTix.AndroidSMS) launched as the phone host launches it (stubs/AndroidHost), in a new storage,
     /// against the server stand-in; the statics the previous program left are cleared first and last.
     /// </summary>
     public sealed class SmsPhone : IAsyncDisposable
