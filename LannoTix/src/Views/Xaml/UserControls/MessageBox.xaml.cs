@@ -77,14 +77,9 @@ namespace LannoTix.Views.Xaml.UserControls
                     return;
                 }
                 // Colours are applied on the main thread because PropertyChanged may be raised
-                // from a background thread.
-                // SetMessageBoxColors runs last and sets CloseButton.IsVisible again from
+                // from a background thread. SetMessageBoxColors also sets CloseButton.IsVisible from
                 // ShowCloseButton, hides it for the spinner, or forces it on for push notifications.
-                App.InvokeOnMainThread(() =>
-                {
-                    UpdateCloseButtonVisibility(_messageBoxViewModel.MessageType);
-                    SetMessageBoxColors();
-                });
+                App.InvokeOnMainThread(() => SetMessageBoxColors());
             }
         }
 
