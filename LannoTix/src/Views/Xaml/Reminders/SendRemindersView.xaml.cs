@@ -108,9 +108,7 @@ namespace LannoTix.Views.Xaml.Reminders
                 return;
             }
 
-            var visualElement = e.SelectedItem as VisualElement;
-
-            var appointment = (visualElement != null ? visualElement.BindingContext : e.SelectedItem) as Appointment;
+            var appointment = e.SelectedItem as Appointment;
 
             if (appointment == null)
             {
