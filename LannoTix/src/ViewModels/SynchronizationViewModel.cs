@@ -193,10 +193,25 @@ namespace LannoTix.ViewModels
         public async Task ReSync()
         {
             // The database is dropped and then recreated for the current username before
-            // everything is downloaded again.
-            await DbAccessor.Current.DeleteDatabase();
-            var userSetting = UserSettings.Current;
-            await DbAccessor.Current.InitializeDb(userSetting.Username);
+            // everything is downloaded again. Offline it is kept, as nothing could be downloaded,
+            // and the drop waits for a running refresh, which would write into it.
+            await RefreshSemaphore.WaitAsync();
+            try
+            {
+                if (!MobileUnity.Resolve<IConnectivity>().IsConnected)
+                {
+                    return;
+                }
+
+                await DbAccessor.Current.DeleteDatabase();
+                var userSetting = UserSettings.Current;
+                await DbAccessor.Current.InitializeDb(userSetting.Username);
+            }
+            finally
+            {
+                RefreshSemaphore.Release();
+            }
+
             // The patients' 10-second pause would leave the new database without them.
             await MobileUnity.Resolve<PatientRepository>().Refresh(true);
             await RefreshAll();

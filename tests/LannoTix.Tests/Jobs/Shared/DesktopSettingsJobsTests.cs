@@ -9,6 +9,7 @@ using LannoTix.Models.Local;
 using LannoTix.Repositories;
 using LannoTix.Tests.Support;
 using Mobile.Core.Helpers;
+using Plugin.Connectivity;
 using Xunit;
 
 namespace LannoTix.Tests.Jobs.Shared
@@ -37,7 +38,7 @@ namespace LannoTix.Tests.Jobs.Shared
         }
 
         [Fact]
-        public async Task ResyncRebuildsTheLocalDataFromTheServer()
+        public async Task ResyncRebuildsTheLocalDataFromTheServerAndOfflineKeepsIt()
         {
             await using var desktop = await DesktopProgram.StartAsync();
             desktop.SignIn();
@@ -49,6 +50,17 @@ namespace LannoTix.Tests.Jobs.Shared
             // The popup closes itself once every repository is refreshed.
             Assert.StartsWith("== NavigationPageBase > WpfParametersView", Screen.Show());
             Assert.Contains("Morel", (await MobileUnity.Resolve<PatientRepository>().All()).Select(x => x.LastName));
+
+            CrossConnectivity.Force(false);
+            try
+            {
+                Screen.Tap("Resynchroniser les données locales");
+                Assert.Contains("Morel", (await MobileUnity.Resolve<PatientRepository>().All()).Select(x => x.LastName));
+            }
+            finally
+            {
+                CrossConnectivity.Force(null);
+            }
         }
 
         [Fact]
