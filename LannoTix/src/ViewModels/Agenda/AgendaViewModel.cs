@@ -423,31 +423,36 @@ namespace LannoTix.ViewModels.Agenda
 
             var stats = (await _appointmentRepository.Statistics(startDate, endDate, _agendaNavigationBarStats, UserId)).ToList();
 
-            foreach (var dateInfo in Dates.ToList())
+            // The strip is bound to Dates, so it is read and changed on the main thread, after the
+            // additions AddStats has queued there.
+            await Device.InvokeOnMainThreadAsync(() =>
             {
-                var stat = stats.FirstOrDefault(x => x.Date == dateInfo.DateTime);
-                if (stat != null)
+                foreach (var dateInfo in Dates.ToList())
                 {
-                    dateInfo.Stats = stat.Stat;
-                    // Marks the count as used so it is not appended again as a new date below.
-                    stat.IsProcessed = true;
+                    var stat = stats.FirstOrDefault(x => x.Date == dateInfo.DateTime);
+                    if (stat != null)
+                    {
+                        dateInfo.Stats = stat.Stat;
+                        // Marks the count as used so it is not appended again as a new date below.
+                        stat.IsProcessed = true;
+                    }
+                    else
+                    {
+                        dateInfo.Stats = 0;
+                    }
+
+                    // Every entry follows the current status filter, even when its count is unchanged.
+                    dateInfo.AppointmentStatus = _agendaNavigationBarStats;
                 }
-                else
+
+                var newStats = stats.Where(x => !x.IsProcessed).Select(x => new DateInfo(x.Date) { Stats = x.Stat, AppointmentStatus = _agendaNavigationBarStats }).ToList();
+                if (!newStats.Any())
                 {
-                    dateInfo.Stats = 0;
+                    return;
                 }
 
-                // Every entry follows the current status filter, even when its count is unchanged.
-                dateInfo.AppointmentStatus = _agendaNavigationBarStats;
-            }
-
-            var newStats = stats.Where(x => !x.IsProcessed).Select(x => new DateInfo(x.Date) { Stats = x.Stat, AppointmentStatus = _agendaNavigationBarStats }).ToList();
-            if (!newStats.Any())
-            {
-                return;
-            }
-
-            Dates.AddRange(newStats);
+                Dates.AddRange(newStats);
+            });
         }
 
         private async Task AddStats(DateTime currentDate)
@@ -468,21 +473,24 @@ namespace LannoTix.ViewModels.Agenda
             else if (startDate < _minStart && _minStart != DateTime.MaxValue)
             {
                 // When the request reaches before the loaded bounds, the query is shortened to end
-                // at the old lower bound.
-                endDate = _minStart;
-            }
-            else if (endDate > _maxEnd)
-            {
-                _maxEnd = endDate;
+                // the day before the old lower bound.
+                endDate = _minStart.AddDays(-1);
             }
 
+            // Past the loaded bounds, the query starts the day after the old upper bound, which
+            // is moved only then.
             if (endDate > _maxEnd && _maxEnd != DateTime.MinValue)
             {
-                startDate = _maxEnd;
+                startDate = _maxEnd.AddDays(1);
             }
             else if (startDate < _minStart)
             {
                 _minStart = startDate;
+            }
+
+            if (endDate > _maxEnd)
+            {
+                _maxEnd = endDate;
             }
 
 
@@ -647,10 +655,9 @@ namespace LannoTix.ViewModels.Agenda
                 ShowProgressBar(true);
                 await _appointmentRepository.Refresh();
                 await _noteRepository.Refresh();
-                // Passing the range start rather than CurrentDate yields the same range, and force
-                // reloads it even though it is unchanged.
-                var start = EndCalendarDate(CurrentDate, out _);
-                await SetAppointments(start, true);
+                // Force reloads the range of the current day even though it is unchanged, and flags
+                // that day within it.
+                await SetAppointments(CurrentDate.Date, true);
                 // Counts run after the appointments so the strip reflects the freshly pulled data.
                 await RefreshDatesStats();
             }

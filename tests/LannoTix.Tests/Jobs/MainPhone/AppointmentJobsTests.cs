@@ -6,9 +6,11 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Android.Host;
 using FormsPlatform;
+using LannoTix.Models;
 using LannoTix.Models.Api;
 using LannoTix.Models.Db;
 using LannoTix.Models.Enums;
+using LannoTix.Models.Local;
 using LannoTix.Server;
 using LannoTix.Tests.Support;
 using LannoTix.ViewModels;
@@ -44,6 +46,22 @@ namespace LannoTix.Tests.Jobs.MainPhone
             var agenda = Screen.Show();
             Assert.Contains("Label#SlotsToConfirm: 1", agenda);
             Assert.Contains("Dupont", agenda);
+        }
+
+        [Fact]
+        public async Task TheWeekAgendaFlagsTodayAndItsDayStripCountsEachDayOnceAsItGrows()
+        {
+            // Off the strip's seven days, so their counts show no badge to tap by mistake.
+            await using var server = await WithAppointmentsToConfirm(-5, 10, 31);
+            UserSettings.Current.AgendaNavigationBarStats = AppointmentStatus.ToBeConfirmed;
+            UserSettings.Current.AgendaDayCountPortrait = 7;
+            Screen.Tap("Agenda");
+            var agenda = MainPhone.Vm<AgendaViewModel>();
+            Assert.Equal(DateTime.Today, Assert.Single(agenda.AppointmentsInfo, x => x.IsCurrent).Date);
+
+            // Tomorrow's counts reach a day past those loaded.
+            Screen.Tap(DateTime.Today.AddDays(1).Day.ToString());
+            Assert.Equal(new[] { -5, 10, 31 }.Select(x => DateTime.Today.AddDays(x)), agenda.Dates.Select(x => x.DateTime).OrderBy(x => x));
         }
 
         [Fact]
