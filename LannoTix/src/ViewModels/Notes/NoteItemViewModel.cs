@@ -40,6 +40,7 @@ namespace LannoTix.ViewModels.Notes
         public NoteItemViewModel(INote note)
         {
             Id = note.Id;
+            PatientId = note.PatientId;
             Title = note.Title;
             Message = note.Message;
             Date = note.Date;
@@ -50,6 +51,7 @@ namespace LannoTix.ViewModels.Notes
         }
 
         public int Id { get; }
+        public int? PatientId { get; }
         public bool IsAppointment { get; }
 
         public string Title

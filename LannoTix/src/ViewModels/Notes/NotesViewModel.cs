@@ -163,8 +163,8 @@ namespace LannoTix.ViewModels.Notes
                 var patients = patientsList.ToDictionary(x => x.Id, x=> x);
                 allNotes.ForEach(x =>
                 {
-                    // The lookup uses the note's Id as the patient key.
-                    if (patients.TryGetValue(x.Id, out var patient) == false)
+                    // Notes without a patient keep no name.
+                    if (x.PatientId == null || patients.TryGetValue(x.PatientId.Value, out var patient) == false)
                     {
                         return;
                     }

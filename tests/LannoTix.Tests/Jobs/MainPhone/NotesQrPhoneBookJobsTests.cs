@@ -37,6 +37,23 @@ namespace LannoTix.Tests.Jobs.MainPhone
         }
 
         [Fact]
+        public async Task ANoteForAPatientIsListedUnderThePatientsNotesWithTheirName()
+        {
+            await using var server = await TestServer.StartAsync();
+            await server.Post("Patient", new PatientEditModelApi(new Patient { LastName = "Dupont", FirstName = "Léa" }, new PhysicianPatientRelation()));
+            MainPhone.SignIn(server);
+            Screen.Tap("Nouvelle note");
+            Screen.Tap("Choisir");
+            Screen.Tap("[0]");
+            Screen.Type("InnerEditor", "Envoyer l'ordonnance");
+            Screen.Tap("Ajouter");
+
+            Screen.Tap("Notes");
+            Screen.Tap("Des patients");
+            Assert.Equal("Dupont Léa", Assert.Single(MainPhone.Vm<NotesViewModel>().Notes).PatientName);
+        }
+
+        [Fact]
         public async Task ANoteNeverSavedCannotBeDeleted()
         {
             await using var server = await MainPhone.SignIn();
