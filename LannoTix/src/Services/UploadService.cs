@@ -87,13 +87,13 @@ namespace LannoTix.Services
 
         private async Task UploadFiles()
         {
+            // Only one upload loop runs at a time; a second call returns at once, before the
+            // finally block, and leaves the first loop to handle the queue.
+            if (IsUploading) return;
+            IsUploading = true;
+
             try
             {
-                // Only one upload loop runs at a time; a second call returns at once and leaves
-                // the first loop to handle the queue.
-                if (IsUploading) return;
-                IsUploading = true;
-
                 // Offline, nothing is sent, but the finally block still refreshes CanClean and
                 // CanSendAll.
                 if (!ConnectivityService.IsConnected) return;
