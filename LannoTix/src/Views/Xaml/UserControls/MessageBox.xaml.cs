@@ -19,9 +19,9 @@ namespace LannoTix.Views.Xaml.UserControls
         private Color _boxColor;
         private Color _textColor;
         private const string WarningColor = "#8a6d3b";
-        private const string DangerColor = "#8a6d3b";
-        private const string SuccessColor = "#8a6d3b";
-        private const string InfoColor = "#8a6d3b";
+        private const string DangerColor = "#a94442";
+        private const string SuccessColor = "#3c763d";
+        private const string InfoColor = "#31708f";
         private const string WorkInProgressColor = "#8a6d3b";
         private ViewModels.MessageBoxViewModel _messageBoxViewModel;
 
